@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class AppVersion
+{
+	public static int Version = 0;
+}
