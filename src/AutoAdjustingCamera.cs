@@ -4,7 +4,26 @@ public class AutoAdjustingCamera : MonoBehaviour {
 	public static AutoAdjustingCamera LastInstance { get; private set; }
 	public enum CameraType {
 		iPhoneCamera,
-		iPadCamera
+		iPadCamera,
+		PC,
+		OuyaCamera,
+		// Layout names for the two cameras this build sets up.
+		SD = iPhoneCamera,
+		Phone = iPhoneCamera,
+		Mobile = iPhoneCamera,
+		Tablet = iPadCamera
+	}
+	public static class Dimensions {
+		public const CameraType Landscape_iPad = CameraType.iPadCamera;
+	}
+	public static class PlatformCameraTypes {
+		public const CameraType OuyaCamera = CameraType.OuyaCamera;
+	}
+	public static class PlatformCameraType {
+		public const CameraType Mobile = CameraType.Mobile;
+	}
+	public static class Platform {
+		public const CameraType PC = CameraType.PC;
 	}
 	public CameraType PlatformCamera = CameraType.iPhoneCamera;
 	private CameraType mPreviousCameraType = CameraType.iPhoneCamera;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 
 using IxdaLio;
-using BuildingTypeID = BuildingInfo.BuildingTypeID;
 
 
 public partial class Building : MonoBehaviour

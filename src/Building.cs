@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using RouteEngine;
+using static RouteEngine;
 
 public partial class Building : MonoBehaviour
 {

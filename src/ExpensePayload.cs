@@ -12,6 +12,9 @@ public class ExpensePayload:IPayload {
 		Reserve();
 	}
 	
+	public ExpensePayload(int gold):this(gold, 0) {
+	}
+	
 	/// <summary>
 	/// Passing false skips the deduction. Deserialize uses this so that loading does not charge the
 	/// cost a second time.

@@ -11,6 +11,9 @@ public class IncomePayload:IPayload {
 		Reserve();
 	}
 	
+	public IncomePayload(int gold):this(gold, 0) {
+	}
+	
 	//Serialization
 	public string Serialize() {
 		return "IncomePayload" + "|" +

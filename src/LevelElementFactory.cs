@@ -444,6 +444,22 @@ public class LevelElementFactory
 		
 		return newConnection;
 	}
+
+	/// <summary>
+	/// Call once the level's buildings and connections all exist, and for a continued game after the
+	/// saved buildings are restored. Each obstacle still standing closes the roads that cross its
+	/// cell; one on no road keeps a null Obstacle and so has no location.
+	/// </summary>
+	public static void CreateObstacles()
+	{
+		foreach (Building building in BuildingManager.Instance().GetBuildings())
+		{
+			if (building.GetBuildingInfo().IsObstacle && !building.mIsObstacleDestroyed)
+			{
+				building.Obstacle = RouteEngine.CreateObstacle(building.gridPosX, building.gridPosY);
+			}
+		}
+	}
 	
 	public static Objective CreateObjective(Hashtable element)
 	{

@@ -12,6 +12,9 @@ public struct Node : System.IEquatable<Node>
         name = n;
         value = v;
     }
+    public Node(NodeType t, string n) : this(t, n, string.Empty)
+    {
+    }
 
     /// <summary>
     /// Name and value must be non-null before hashing, or this throws; default(Node) has both null.

@@ -13,6 +13,9 @@ public class TempleExpensePayload:ExpensePayload {
 		Reserve();
 	}
 	
+	public TempleExpensePayload(Building destination, int gold):this(destination, gold, 0) {
+	}
+	
 	public new string Serialize() {
 		return "TempleExpensePayload"  + '|' +
 				Gold.ToString() + '|' +

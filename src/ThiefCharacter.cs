@@ -197,7 +197,7 @@ public class ThiefCharacter : Character
 				// After 2 seconds the saved state is restored and the timer restarts, which also
 				// restarts the 5-second gap before the next pause.
 				thiefCharacter.State = thiefCharacter.PreviousState;
-				thiefCharacter.PlayMovementAnimation(mustStart: true);
+				thiefCharacter.PlayMovementAnimation(forceUpdate: true);
 				thiefCharacter.mCharacterTimer.resetTime();
 				thiefCharacter.mCharacterTimer.startTime();
 			}
@@ -336,7 +336,7 @@ public class ThiefCharacter : Character
 			{
 				Position = new Vector2(position.x - 58f, position.y - 4f);
 			}
-			PlayAnim("StepOutLeft", mustStart: false);
+			PlayAnim("StepOutLeft", loop: false);
 		}
 		else
 		{
@@ -349,7 +349,7 @@ public class ThiefCharacter : Character
 			{
 				Position = new Vector2(position.x + 39f, position.y);
 			}
-			PlayAnim("StepOutRight", mustStart: false);
+			PlayAnim("StepOutRight", loop: false);
 		}
 		mSprite.SetAnimCompleteDelegate(StepOutComplete);
 		// Forcing the timer to 5 seconds lets the first idle pause near other characters happen at
@@ -471,7 +471,7 @@ public class ThiefCharacter : Character
 			if (!Payload.IsCharged)
 			{
 				State = new CharacterStateThiefDisapear();
-				PlayAnim("NoLuck", mustStart: false);
+				PlayAnim("NoLuck", loop: false);
 				return;
 			}
 			ExpensePayload expensePayload = Payload as ExpensePayload;

@@ -1,0 +1,176 @@
+/// <summary>
+/// Building type ids: the BUILDINGTYPEID numbers of Configs/Buildings. The code tests many of them
+/// by range, so every family keeps consecutive numbers, and upgrades take the next id.
+/// </summary>
+public enum BuildingTypeID
+{
+    // Also the slot that Objective counts when no building is required, so it must index
+    // BuildingManager.mBuildingsCount.
+    Invalid_id = 0,
+
+    // Houses: three lines of four levels.
+    House_1_0 = 1001,
+    House_1_1 = 1002,
+    House_1_2 = 1003,
+    House_1_3 = 1004,
+    House_2_0 = 1005,
+    House_2_1 = 1006,
+    House_2_2 = 1007,
+    House_2_3 = 1008,
+    House_3_0 = 1009,
+    House_3_1 = 1010,
+    House_3_2 = 1011,
+    House_3_3 = 1012,
+
+    Sanctuary = 1013,
+    BuildSite = 1014,
+    Quarry = 1015,
+    Market = 1016,
+    Temple = 1020,
+    Embelish_Site = 1021,
+
+    // Embellishments
+    Fountain = 1022,
+    Statue = 1023,
+    Obelisk = 1024,
+    Tree = 1025,
+    Incense_Offering = 1026,
+    Ra_Eye = 1027,
+
+    Bridge_Repaired = 1028,
+    Treasure_Uncovered = 1029,
+    Rock_Obstacle = 1030,
+    Treasure_Uncovered_Water = 1998,
+    Treasure_Uncovered_Hidden = 1999,
+
+    // Special buildings: each chain is walked with type++, its last level costs no worker.
+    Mine_Level1 = 1101,
+    Mine_Level2 = 1102,
+    Port_Level1 = 1103,
+    Port_Level2 = 1104,
+    Port_Level3 = 1105,
+    Statue_Level1 = 1106,
+    Statue_Level2 = 1107,
+    Resei_Templesmall = 1108,
+    Aquatic_Temple_Level1 = 1109,
+    Aquatic_Temple_Level2 = 1110,
+    Aquatic_Temple_Level3 = 1111,
+    Sphynx_Level1 = 1112,
+    Sphynx_Level2 = 1113,
+    Sphynx_Level3 = 1114,
+    Karnak_Temple_Level1 = 1115,
+    Karnak_Temple_Level2 = 1116,
+    Karnak_Temple_Level3 = 1117,
+    Hatchepsout_Temple1 = 1118,
+    Hatchepsout_Temple2 = 1119,
+    Hatchepsout_Temple3 = 1120,
+    Lighthouse_Level1 = 1121,
+    Lighthouse_Level2 = 1122,
+    Lighthouse_Level3 = 1123,
+    Wall_Level1 = 1124,
+    Wall_Level2 = 1125,
+    Wall_Level3 = 1126,
+    Totem_Level1 = 1127,
+    Totem_Level2 = 1128,
+    Totem_Level3 = 1129,
+    Pyramid_1 = 1130,
+    Pyramid_2 = 1131,
+    Pyramid_3 = 1132,
+    Final_Pyramid1 = 1133,
+    Final_Pyramid2 = 1134,
+    Final_Pyramid3 = 1135,
+    Final_Pyramid4 = 1136,
+    Final_Pyramid5 = 1137,
+    Final_Pyramid6 = 1138,
+
+    // Buried treasures; digging turns them into Treasure_Uncovered, _Hidden or _Water.
+    Treasure_Mini_Level1 = 2001,
+    Treasure_Mini_Level5 = 2005,
+    Treasure_Ground_Level1 = 2100,
+    Treasure_Ground_Level30 = 2129,
+    Treasure_Water_Level1 = 2130,
+    Treasure_Water_Level21 = 2150,
+
+    Nomad_Level1 = 3001,
+    Nomad_Level99 = 3099,
+
+    // Thief hideouts send thieves (Building.7.cs dispatches from 4001-4050).
+    Thief_Hideout1_Level1 = 4001,
+    Thief_Hideout1_Level20 = 4020,
+    Thief_Hideout2_Level1 = 4021,
+    Thief_Hideout2_Level20 = 4040,
+    Thief_Hideout3_Level1 = 4041,
+    Thief_Hideout3_Level10 = 4050,
+    ThiefEstablishingIcon = 4051,
+    ThiefRain = 4052,
+
+    Port_Animation_Level1 = 5001,
+    Port_Animation_Level6 = 5006,
+    Port_Deco = 5007,
+
+    Bridge_Level1 = 6001,
+    Bridge_Level35 = 6035,
+
+    Crocodile_Level1 = 7001,
+    Crocodile_Level10 = 7010,
+
+    // Ports; BuildingManager counts ids up to 8006.
+    zzPort1 = 8001,
+    zzPort6 = 8006,
+
+    // Bounds of the ranges the code tests.
+    Shack_small = House_1_0,
+    HouseLvl1 = House_1_0,
+    House1 = House_1_0,
+    House5 = House_3_3,
+    MainPort = House_1_0,
+    Treasure = Treasure_Mini_Level1,
+    zzTreasure15 = Treasure_Water_Level21,
+    zzNomads = Nomad_Level1,
+    zzNomadsLast = Nomad_Level99,
+    zzThiefHideout = Thief_Hideout1_Level1,
+    zzThiefHideoutLast = Thief_Hideout3_Level10,
+    THIEFFIRST = Thief_Hideout1_Level1,
+    THIEFLAST = ThiefRain,
+    zzBridge = Bridge_Level1,
+    zzBridgeLast = Bridge_Level35,
+    zzCrocodile = Crocodile_Level1,
+    zzCrocodileLast = Crocodile_Level10,
+    zzPortLast = zzPort6,
+    PORT_BEGIN = zzPort1,
+    PORT_END = zzPort6,
+    Port_Mercury = zzPort1,
+    Port_Pluto = zzPort6,
+
+    // The config chain in BuildingsInfoLoader picks the subclass with these.
+    SANCTUARY = Sanctuary,
+    QUARRY = Quarry,
+    MARKET = Market,
+    TEMPLE = Temple,
+
+    // Worker action codes; each equals its Character.ActionType.CharacterAction value, and a
+    // build action's code is the type it builds.
+    BuildingType_House1 = 1001,
+    BuildingType_House2 = 1005,
+    BuildingType_House3 = 1009,
+    BuildingType_Sanctuary = 1013,
+    BuildingType_Demolish = 1014,
+    BuildingType_Quarry = 1015,
+    BuildingType_Market = 1016,
+    BuildingType_Pyramid = 1017,
+    BuildingType_Temple = 1020,
+    BuildingType_Fountain = 1022,
+    BuildingType_Statue = 1023,
+    BuildingType_Obelisk = 1024,
+    BuildingType_Tree = 1025,
+    BuildingType_IncenseOffering = 1026,
+    BuildingType_RaEye = 1027,
+    BuildingType_RockDemolish = 1030,
+    BuildingType_ShopUpgrade = 1031,
+    BuildingType_DigTreasure = 2001,
+    BuildingType_Eater = 2002,
+    BuildingType_WorkerTradeLevel1 = 2008,
+    BuildingType_WorkerTradeLevel2 = 2009,
+    BuildingType_WorkerTradeLevel3 = 2010,
+    BuildingType_RemoveCrocodile = 7001,
+}
