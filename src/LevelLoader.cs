@@ -65,16 +65,25 @@ public class LevelLoader : MonoBehaviour
             baker.OnDecorsLoaded(decorManagerNames);
         }
 
-        // The level's buildings (or, when continuing, none of them: they come from the save) and
-        // roads exist from here on.
-        if (paramsObject.mContinueGame && !ConfigSwitcher.IsSerializationDisabled)
+        // When continuing, LevelElementFactory skipped the level's buildings: they come from the
+        // save.
+        bool continueGame = paramsObject.mContinueGame && !ConfigSwitcher.IsSerializationDisabled;
+        if (continueGame)
         {
-            RestoreGame();
+            RestoreBuildings();
+        }
+
+        // Every building and road of the level exists from here on.
+        LevelElementFactory.CreateObstacles();
+        CharacterManager.Instance().Populate();
+
+        if (continueGame)
+        {
+            RestoreCharacters();
             paramsObject.mContinueGame = false;
         }
         else
         {
-            CharacterManager.Instance().Populate();
             // Buildings cut off from the sanctuary by an obstacle start out inaccessible.
             BuildingManager.Instance().UpdateAccessibleBuildings();
         }
@@ -152,11 +161,10 @@ public class LevelLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the saved game back in the order its parts depend on each other: resources, buildings
-    /// (characters point at them by ID), the characters Populate creates, then the scenario, the
-    /// worker upgrade, the level time and the achievement counts.
+    /// Puts the saved game back in the order its parts depend on each other. First the resources
+    /// and the buildings, which the characters point at by ID...
     /// </summary>
-    private static void RestoreGame()
+    private static void RestoreBuildings()
     {
         SaveGameProfileGameplay gameplay = SaveGameGlobals.Instance.CurrentProfile.Gameplay;
 
@@ -181,8 +189,16 @@ public class LevelLoader : MonoBehaviour
             building.RestoreProgressBar();
             building.RestoreAccessibility();
         }
+    }
 
-        CharacterManager.Instance().Populate();
+    /// <summary>
+    /// ...then the characters Populate created, the scenario, the worker upgrade, the level time
+    /// and the achievement counts.
+    /// </summary>
+    private static void RestoreCharacters()
+    {
+        SaveGameProfileGameplay gameplay = SaveGameGlobals.Instance.CurrentProfile.Gameplay;
+
         CharacterRestorer.Init();
         CharacterRestorer.FillCharacterLists();
         for (int i = 0; i < gameplay.GameStateCharacterCount; i++)

@@ -8,7 +8,7 @@ using UnityEngine;
 public class LevelStarter : MonoBehaviour {
 	void Start()
 	{
-		// Both sit at the same place; loading is over.
+		// Loading is over: the click text takes the place of the loading text and indicator.
 		Destroy(GameObject.Find("LOADING"));
 		Destroy(GameObject.Find("ActivityIndicator"));
 

@@ -245,29 +245,23 @@ public class RouteEngine
     }
 
     /// <summary>
-    /// The node nearest a screen point among those from which reachableFrom can still be reached.
-    /// Nodes no more than tolerance cells farther from the point than the nearest one count as
-    /// equally near, and of those the one with the shortest path to reachableFrom is taken. Null
-    /// when reachableFrom is not a node of the graph.
+    /// The node nearest a screen point, no more than tolerance cells from it, from which
+    /// reachableFrom can still be reached. Null when there is none, e.g. while another obstacle
+    /// cuts that part of the roads off from reachableFrom.
     /// </summary>
     public static Location FindClosestAvailableNode(Vector2 screenPosition, Location reachableFrom, float tolerance)
     {
-        // Roads are walked both ways, so the nodes that reach reachableFrom are the ones it reaches.
-        Dictionary<Location, int> distances = CalculateDistances(reachableFrom, new Dictionary<Location, Location>());
         Vector2 gridCoord = Grid.FromScreenSpace(screenPosition);
-
-        float nearest = float.MaxValue;
-        foreach (Location location in distances.Keys)
-        {
-            nearest = Mathf.Min(nearest, (location.GridCoord - gridCoord).magnitude);
-        }
-
         Location closest = null;
-        foreach (KeyValuePair<Location, int> pair in distances)
+        float closestDistance = tolerance;
+        // Roads are walked both ways, so the nodes that reach reachableFrom are the ones it reaches.
+        foreach (Location location in CalculateDistances(reachableFrom, new Dictionary<Location, Location>()).Keys)
         {
-            if ((pair.Key.GridCoord - gridCoord).magnitude <= nearest + tolerance && (closest == null || pair.Value < distances[closest]))
+            float distance = (location.GridCoord - gridCoord).magnitude;
+            if (distance <= closestDistance)
             {
-                closest = pair.Key;
+                closest = location;
+                closestDistance = distance;
             }
         }
 

@@ -48,11 +48,12 @@ public class SpriteManager : MonoBehaviour
 
 	/// <summary>
 	/// Makes a sprite showing the first frame of its default animation, with a client GameObject named
-	/// after it. No animations are added here.
+	/// after it under the manager's object (which draws it). No animations are added here.
 	/// </summary>
 	public Sprite InstantiateSprite(SpriteInfo info)
 	{
 		GameObject client = new GameObject(info.name);
+		client.transform.parent = transform;
 		Sprite sprite = new Sprite(this, info, client);
 		mSprites.Add(sprite);
 		if (info.UseZManager)

@@ -130,14 +130,13 @@ namespace UnityEngine
 
 		internal static GameObject Find(string name)
 		{
+			foreach (GameObject go in sObjects)
+				if (go.name == name && go.activeInHierarchy)
+					return go;
 			if (name.IndexOf('/') < 0)
-			{
-				foreach (GameObject go in sObjects)
-					if (go.name == name && go.activeInHierarchy)
-						return go;
 				return null;
-			}
-			// A hierarchy path: "a/b/c", or "/a/b/c" from a root object.
+			// A hierarchy path: "a/b/c", or "/a/b/c" from a root object (sprite sheet objects are named
+			// after their Resources path, so an exact name is tried first).
 			bool fromRoot = name.StartsWith("/");
 			string[] parts = name.Trim('/').Split('/');
 			foreach (GameObject go in sObjects)

@@ -221,7 +221,7 @@ namespace UnityEngine
 			set
 			{
 				mMaterial = value;
-				mOwnMaterial = true;
+				mOwnMaterial = value != null;
 			}
 		}
 

@@ -61,6 +61,8 @@ namespace UnityEngine
 				found = Engine.BuildPrefab(path, true);
 			if (found == null && !any)
 				found = Placeholder(path, type);
+			if (found == null && any)
+				found = PlaceholderFile(path);
 			if (found != null)
 				sLoaded[key] = found;
 			return found;
@@ -110,6 +112,17 @@ namespace UnityEngine
 				current = next;
 			}
 			return current;
+		}
+
+		// An untyped load of art: a blank placeholder file Resources/<path>.mat or .ttf tells its type.
+		private static Object PlaceholderFile(string path)
+		{
+			string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+			if (FindFile(folder, path + ".mat") != null)
+				return Placeholder(path, typeof(Material));
+			if (FindFile(folder, path + ".ttf") != null)
+				return Placeholder(path, typeof(Font));
+			return null;
 		}
 
 		private static Object Placeholder(string path, Type type)
