@@ -83,8 +83,8 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get { return Application.quitRequested; } }
 
-		// What is on screen, top to bottom: `text  NAME  "the text"` for shown text, `click NAME`
-		// for clickable objects.
+		// What is on screen, top to bottom: `text  NAME  "the text"` for shown text, `click NAME  X Y`
+		// for clickable objects (X Y: their screen point).
 		public static string Screen()
 		{
 			List<KeyValuePair<Vector3, string>> lines = new List<KeyValuePair<Vector3, string>>();
@@ -105,7 +105,7 @@ namespace UnityEngine
 				}
 				BoxCollider box = go.GetComponent<BoxCollider>();
 				if (box != null && box.enabled && OnScreen(go, box.worldCenter, out point))
-					lines.Add(new KeyValuePair<Vector3, string>(point, "click " + go.name));
+					lines.Add(new KeyValuePair<Vector3, string>(point, "click " + go.name + "  " + Math.Round(point.x) + " " + Math.Round(point.y)));
 			}
 			foreach (GUI.Drawn label in GUI.labels)
 			{

@@ -84,6 +84,7 @@ namespace UnityEngine
 		private static GameObject sOwner;
 		private static string sFocus;
 		private static string sNextName;
+		private static bool sSelected;
 		private static int sTextFields;
 		private static int sLastTextFields;
 
@@ -163,6 +164,17 @@ namespace UnityEngine
 			bool focused = sFocus != null ? controlName == sFocus : index == 0 && sLastTextFields <= 1;
 			if (!focused)
 				return text;
+			// A field that has just got the focus has all its text selected: the first key replaces it.
+			if (sSelected && (e.keyCode == KeyCode.Backspace || e.character == '\b' || e.character >= ' '))
+			{
+				sSelected = false;
+				text = "";
+				if (e.character < ' ')
+				{
+					e.type = EventType.Used;
+					return text;
+				}
+			}
 			if (e.keyCode == KeyCode.Backspace || e.character == '\b')
 			{
 				if (text.Length > 0)
@@ -181,7 +193,11 @@ namespace UnityEngine
 		public static Matrix4x4 matrix { get { return sMatrix; } set { sMatrix = value; } }
 
 		public static void SetNextControlName(string name) { sNextName = name; }
-		public static void FocusControl(string name) { sFocus = name; }
+		public static void FocusControl(string name)
+		{
+			sSelected = sSelected || name != sFocus;
+			sFocus = name;
+		}
 
 		public static void Label(Rect position, string text) { Record(position, text); }
 		public static void Label(Rect position, string text, GUIStyle style) { Record(position, text); }
