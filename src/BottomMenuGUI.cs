@@ -346,9 +346,11 @@ public class BottomMenuGUI : MonoBehaviour, IDisposable
     public void FreeMenuElements()
     {
         // Sprites are freed before each GameObject is destroyed. Objects of any other kind are
-        // only dropped from the list.
+        // only dropped from the list. Each element is deactivated first: the Destroy only takes
+        // effect at the end of the frame, and its scripts must get no more Update with freed sprites.
         foreach (UnityEngine.Object obj in mMenuElements)
         {
+            ((Component)obj).gameObject.SetActive(false);
             if (obj is Button)
             {
                 ((Button)obj).FreeButton();

@@ -494,11 +494,13 @@ public class Button : MonoBehaviour
 	}
 		
 	/// <summary>
-	/// Clearing ButtonIsEnable first stops input handling from treating the button as active.
+	/// Clearing ButtonIsEnable and ButtonIsVisible first stops input handling from treating the
+	/// button as active: its Update may still run this frame, before the Destroy that follows.
 	/// </summary>
 	public void FreeButton()
 	{
 		ButtonIsEnable = false;
+		ButtonIsVisible = false;
 		mNormalButtonSprite.FreeSprite();
 		mDownButtonSprite.FreeSprite();
 		mOverButtonSprite.FreeSprite();

@@ -93,6 +93,10 @@ public class GameScenes
 		GameObject trophyRoom = CreateButton("TrophyRoomButton", new Vector2(340, 690), "TROPHY_ROOM");
 		trophyRoom.AddComponent<GoToScreenButton>().ScreenName = "TrophyRoom";
 		trophyRoom.layer = menuLayer;
+		// RayCasterManager casts through the scrolling map camera, which hits these fixed buttons
+		// only while the map is at its left edge, so they cast through the fixed camera themselves.
+		foreach (GameObject hudButton in new GameObject[] { play, myCity, back, trophyRoom })
+			hudButton.GetComponent<Button>().DoesItsOwnRaycasting = true;
 
 		new GameObject("TutorialAnimation").AddComponent<TutorialAnimation>();
 		CreateScenarioDisplay();
@@ -363,6 +367,13 @@ public class GameScenes
 	{
 		GameObject endOfLevel = new GameObject("EndOfLevel");
 		endOfLevel.AddComponent<EndOfLevelHandler>();
+		// EndOfLevelHandler.Start puts the panel above the screen; it slides down to the centre,
+		// before the buttons are placed from its position.
+		TweenPositionObject slideIn = new TweenPositionObject();
+		slideIn.ease = Ease.EaseOutSine;
+		slideIn.totalTime = 1f;
+		slideIn.tweenValue = new Vector3(512f, -384f, -720f);
+		endOfLevel.AddComponent<UnityTween>().positions = new TweenPositionObject[] { slideIn };
 		return endOfLevel;
 	}
 

@@ -79,6 +79,12 @@ public class LevelLoader : MonoBehaviour
 
         if (continueGame)
         {
+            // The saved accessibility is kept, but each building finds its road location again:
+            // dispatches and the restored characters walk from it.
+            foreach (Building building in BuildingManager.Instance().GetBuildings())
+            {
+                building.GetLocation();
+            }
             RestoreCharacters();
             paramsObject.mContinueGame = false;
         }
@@ -184,6 +190,13 @@ public class LevelLoader : MonoBehaviour
         }
         foreach (Building building in buildings)
         {
+            // A building saved in the middle of its work gets back the sprite it is turning into,
+            // which the saved position is then applied to.
+            if (building.CurrentState is Building.StateStructuralWork)
+            {
+                building.InstantiateConstructingSprite(!building.GetBuildingInfo().IsTreasureUncovered &&
+                    !(building.CurrentState is Building.StatePayingNomad) && !(building.CurrentState is Building.StateRemovingCrocodile));
+            }
             building.RestoreSerializedValues();
             // The progress bars are created before the saved accessibility updates them.
             building.RestoreProgressBar();

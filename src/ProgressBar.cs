@@ -150,6 +150,9 @@ public class ProgressBar : MonoBehaviour
 
 	public void Destroy()
 	{
+		// The Destroy of this component that follows only takes effect at the end of the frame;
+		// until then Update must not run on the freed sprites.
+		base.enabled = false;
 		ProgressBar.RemoveSprite(this.mProgressBarSprite);
 		this.mProgressBarSprite = null;
 		ProgressBar.RemoveSprite(this.mBackgroundSprite);

@@ -49,6 +49,26 @@ public class RouteEngine
         {
             get { return Grid.FromScreenSpace(Position); }
         }
+
+        /// <summary>
+        /// Saved games keep a character's ends as "identifier|x|y" (SingleReferenceAttribute calls
+        /// these two by name); a waypoint of the graph loads back as itself.
+        /// </summary>
+        public string Serialize()
+        {
+            return Identifier + '|' + Vector2Attribute.Serialize(Position);
+        }
+
+        public static object Deserialize(string s)
+        {
+            string[] split = s.Split('|');
+            Location waypoint = FindLocation(split[0]);
+            if (waypoint != null)
+            {
+                return waypoint;
+            }
+            return new Location(split[0], Vector2Attribute.Deserialize(split[1] + '|' + split[2]));
+        }
     }
 
     /// <summary>

@@ -112,6 +112,19 @@ public class SaveGameProfile : SavableData
         }
     }
 
+    /// <summary>
+    /// Saving the current profile also saves the globals, so that a profile just created stays
+    /// the current one at the next start.
+    /// </summary>
+    public override void Save()
+    {
+        base.Save();
+        if (SaveGameGlobals.Instance.CurrentProfile == this)
+        {
+            SaveGameGlobals.Instance.Save();
+        }
+    }
+
     protected override void InitValues()
     {
         Index = 0;

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Manual stopwatch. The owner calls Update once per frame; time only adds up while the timer is
-/// started. A new timer is stopped at 0.
+/// Manual stopwatch. The owner calls Update each frame; time only adds up while the timer is
+/// started. A new timer is stopped at 0. Further Updates in the same frame add nothing, since the
+/// level timer is updated by each reader of ResourceManager.GetProgress.
 /// </summary>
 public class Timer
 {
@@ -10,6 +11,7 @@ public class Timer
     private float mElapsed = 0.0f;
     private float mScaleFactor = 1.0f;
     private bool mIsRunning = false;
+    private int mLastFrame = -1;
 
     public Timer()
     {
@@ -41,6 +43,11 @@ public class Timer
 
     private void Add(float frameTime)
     {
+        if (mLastFrame == Time.frameCount)
+        {
+            return;
+        }
+        mLastFrame = Time.frameCount;
         if (mIsRunning)
         {
             mElapsed = frameTime * mScaleFactor;
@@ -119,5 +126,22 @@ public class Timer
     public bool IsTimerRunning()
     {
         return mIsRunning;
+    }
+
+    /// <summary>
+    /// Total and running flag, pipe-separated, for the saved game (ComplexAttribute calls these two
+    /// by name). The scale factor is not kept: the one timer that changes it, a building's collect
+    /// timer, gets it again every frame.
+    /// </summary>
+    public string Serialize()
+    {
+        return mTime.ToString(System.Globalization.CultureInfo.InvariantCulture) + '|' + mIsRunning.ToString();
+    }
+
+    public void Deserialize(string s)
+    {
+        string[] split = s.Split('|');
+        mTime = (float)TypeConverter.ConvertType(split[0], typeof(float));
+        mIsRunning = (bool)TypeConverter.ConvertType(split[1], typeof(bool));
     }
 }
