@@ -29,6 +29,9 @@ public static class Program
 				else if (!EngineHost.Click(argument))
 					Console.WriteLine("nothing to click named " + argument);
 				break;
+			case "drag":
+				EngineHost.Drag(Array.ConvertAll(numbers, n => float.Parse(n, CultureInfo.InvariantCulture)));
+				break;
 			case "key":
 				KeyCode key;
 				if (Enum.TryParse(argument, true, out key))
@@ -53,7 +56,7 @@ public static class Program
 				Application.Quit();
 				break;
 			default:
-				Console.WriteLine("commands: click NAME | click X Y | key KEYCODE | type TEXT | wait SECONDS | screen | alert BUTTON | quit");
+				Console.WriteLine("commands: click NAME | click X Y | drag X1 Y1 ... Xn Yn | key KEYCODE | type TEXT | wait SECONDS | screen | alert BUTTON | quit");
 				break;
 			}
 		}

@@ -263,6 +263,9 @@ public class MetaGoalGUI : MonoBehaviour
 							string.Empty,
 							CreateTextLabelForButton(LocalizationManager.GetInstance().GetLocalizedText("CLICK_TO_CONTINUE_SHORT")));
 		continueButtonObject.AddComponent<MetaGoalBackButton>();
+		// After a completed level RayCasterManager casts no more, so the button casts for itself,
+		// as the end-of-level buttons do.
+		continueButton.DoesItsOwnRaycasting = true;
 		continueButton.SetEnabled(false);
 	}
 

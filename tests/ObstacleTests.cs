@@ -82,21 +82,28 @@ public class ObstacleTests
 	}
 
 	[Fact]
-	public void AThiefStealsFromTheSanctuaryUnlessItIsCaughtAndHeld()
+	public void AThiefStealsFromTheSanctuaryUnlessItIsCaughtAndHeldOrShakenAfterwards()
 	{
 		// Level 5: sanctuary 100, temple 101, house 102, build site 103, thief den 104. Thieves come
 		// (the first within 20 s) once the level clock runs, which the first errand, a house built on
-		// 103, starts. Left alone, the thief takes 50 gold at the sanctuary.
+		// 103, starts. Left alone, the thief takes 50 gold at the sanctuary. Caught on its way back and
+		// dragged to and fro (each 200 px jerk is a shake, each shake gives back a fifth), it returns
+		// all 50 after five shakes and vanishes.
 		string[] house = { "click 103", "wait 0.1", "click 700 48", "wait 0.1", "click 700 48" };
 		using (var run = new GameRun())
 		{
-			string output = run.Play(Steps.PlayUnlockedLevel(run, 5, [.. house, "wait 25", "screen"]));
-			Assert.Contains("\"210\"", output.Substring(output.LastIndexOf("> screen")));
+			string output = run.Play(Steps.PlayUnlockedLevel(run, 5, [.. house, "wait 16.5", "screen",
+				"drag 305 528 505 528 305 528 505 528 305 528 505 528 305 528", "wait 1", "screen"]));
+			string[] screens = output.Split("> screen");
+			Assert.Contains("\"210\"", screens[1]);
+			Assert.Contains("click Character(Clone)  305 528", screens[1]);
+			Assert.Contains("\"260\"", screens[2]);
+			Assert.Contains("\"+50\"", screens[2]);
+			Assert.DoesNotContain("Character(Clone) ", screens[2]);
 			Assert.DoesNotContain("Error:", output);
 		}
 		// Clicked as soon as it shows, the thief is caught and held where it stands, then vanishes after
-		// 5 s without reaching the sanctuary. Shaking gold back out of it needs the mouse held and
-		// moved, which the host cannot do (a click lets go at once).
+		// 5 s without reaching the sanctuary.
 		using (var run = new GameRun())
 		{
 			string[] poll = Enumerable.Range(0, 30).SelectMany(i => new[] { "wait 0.5", "click Character(Clone)", "screen" }).ToArray();

@@ -43,7 +43,7 @@ public static class Steps
 			"\nFacebookID = \nFacebookName = \nGameSaved = None\nGameSavedEpisode = \nGameStateLevelToLoad = 0\n");
 		System.IO.File.WriteAllText(run.DataPath + "/Alice/Episodes/FullGame.txt", "HighestLevelCompleted = " + (level - 1) + "\nGold = " + Levels(i => 0) +
 			"\nlevelTime = " + Levels(i => i > 0 && i < level ? 600 : 0) + "\nLevelSeenOnWorldMap = " + Levels(i => i > 0 && i <= level ? 1 : 0) +
-			"\nCinematicPlayed = 0,1,0,0,0,0\nLastLevelPlayed = " + System.Math.Max(level - 1, 1) + "\nLastLevelGoldJustUnlocked = 0\nPyramidAlreadyUnlocked = 0\nWorldmapTutorialPlayed = 0\n");
+			"\nCinematicPlayed = 0,1,1,1,1,1\nLastLevelPlayed = " + System.Math.Max(level - 1, 1) + "\nLastLevelGoldJustUnlocked = 0\nPyramidAlreadyUnlocked = 0\nWorldmapTutorialPlayed = 0\n");
 		return Start(PlayLevel(level, then));
 	}
 }

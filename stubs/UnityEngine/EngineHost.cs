@@ -53,6 +53,24 @@ namespace UnityEngine
 			Frame();
 		}
 
+		// A drag through screen points xy = x1 y1 ... xn yn: the mouse goes down at the first point, is
+		// held one frame at each point in turn, and is released at the last point on one more frame.
+		public static void Drag(float[] xy)
+		{
+			int n = xy.Length / 2;
+			Input.SetMouse(xy[0], xy[1], true);
+			GUI.Queue(MouseEvent(EventType.MouseDown, xy[0], xy[1]));
+			Frame();
+			for (int i = 1; i < n; i++)
+			{
+				Input.SetMouse(xy[2 * i], xy[2 * i + 1], true);
+				Frame();
+			}
+			Input.SetMouse(xy[2 * n - 2], xy[2 * n - 1], false);
+			GUI.Queue(MouseEvent(EventType.MouseUp, xy[2 * n - 2], xy[2 * n - 1]));
+			Frame();
+		}
+
 		// One frame with the key down (also a KeyDown event for OnGUI), then one with it up.
 		public static void Key(KeyCode key)
 		{
