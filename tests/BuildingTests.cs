@@ -29,7 +29,7 @@ public class BuildingTests
 			Assert.Contains("\"Temple\"", screens[2]);
 			Assert.Contains("\"0 / 200\"", screens[2]);
 			Assert.DoesNotContain("\"Hut\"", screens[2]);
-			Assert.DoesNotContain("click Button(Clone)", screens[3].Replace("click Button(Clone)  84 629", ""));
+			Assert.DoesNotContain("click Button(Clone)", screens[3].Replace("click Button(Clone) \"Menu\"  84 629", ""));
 			Assert.DoesNotContain("\"Market\"", screens[3]);
 			Assert.Contains("\"Level 2\"", screens[3]);
 			Assert.DoesNotContain("Error:", output);

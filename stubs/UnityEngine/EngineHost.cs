@@ -101,8 +101,8 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get { return Application.quitRequested; } }
 
-		// What is on screen, top to bottom: `text  NAME  "the text"` for shown text, `click NAME  X Y`
-		// for clickable objects (X Y: their screen point).
+		// What is on screen, top to bottom: `text  NAME  "the text"` for shown text, `click NAME "label"  X Y`
+		// for clickable objects (X Y: their screen point; the label when a child shows text).
 		public static string Screen()
 		{
 			List<KeyValuePair<Vector3, string>> lines = new List<KeyValuePair<Vector3, string>>();
@@ -123,7 +123,7 @@ namespace UnityEngine
 				}
 				BoxCollider box = go.GetComponent<BoxCollider>();
 				if (box != null && box.enabled && OnScreen(go, box.worldCenter, out point))
-					lines.Add(new KeyValuePair<Vector3, string>(point, "click " + go.name + "  " + Math.Round(point.x) + " " + Math.Round(point.y)));
+					lines.Add(new KeyValuePair<Vector3, string>(point, "click " + go.name + Label(go.transform) + "  " + Math.Round(point.x) + " " + Math.Round(point.y)));
 			}
 			foreach (GUI.Drawn label in GUI.labels)
 			{
@@ -134,6 +134,18 @@ namespace UnityEngine
 			foreach (KeyValuePair<Vector3, string> line in lines.OrderByDescending(l => Math.Round(l.Key.y)).ThenBy(l => Math.Round(l.Key.x)))
 				sb.Append(line.Value).Append('\n');
 			return sb.ToString();
+		}
+
+		// The text a clickable object shows on itself (a button's label is its child), in quotes.
+		private static string Label(Transform t)
+		{
+			foreach (Transform child in t)
+			{
+				TextMesh mesh = child.gameObject.GetComponent<TextMesh>();
+				if (child.gameObject.activeInHierarchy && mesh != null && !string.IsNullOrEmpty(mesh.text))
+					return " \"" + mesh.text + "\"";
+			}
+			return "";
 		}
 
 		// The top-most enabled camera that sees the object's layer.
