@@ -58,8 +58,9 @@ public class MenuTests
 	{
 		using (var run = new GameRun())
 		{
-			// A profile just made in another slot is still the current one at the next start.
-			run.Play(Steps.StartAs("Alice", Profiles, Slot1, "wait 0.1", Steps.TypeName("Bob"), "key Return"));
+			// A profile just made in another slot is still the current one at the next start. Each time the
+			// name field is shown its default name is selected, so typing replaces it.
+			run.Play(Steps.Start("type Alice", "key Return", "wait 0.1", Profiles, Slot1, "wait 0.1", "type Bob", "key Return"));
 			string output = run.Play(Steps.Start("screen", Profiles, Slot0, "screen"));
 			string[] screens = output.Split("> screen");
 			Assert.Contains("\"Bob\n0%\"", screens[1]);

@@ -193,9 +193,10 @@ namespace UnityEngine
 		public static Matrix4x4 matrix { get { return sMatrix; } set { sMatrix = value; } }
 
 		public static void SetNextControlName(string name) { sNextName = name; }
+		// Each call (the game focuses its name field once each time it shows it) selects the field's text.
 		public static void FocusControl(string name)
 		{
-			sSelected = sSelected || name != sFocus;
+			sSelected = true;
 			sFocus = name;
 		}
 
