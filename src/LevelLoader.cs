@@ -55,6 +55,8 @@ public class LevelLoader : MonoBehaviour
 
         ParamsObject paramsObject = LoadLevelHelper.GetOrCreateParamObject();
 
+        // The resource manager outlives the level: each level starts from zero, its clock stopped.
+        ResourceManager.Instance().ResetAllResourcesToZero();
         LevelElementFactory.ResetFactory();
         CreateLevelElements(ConfigManager.getConfig(ReadLevel(paramsObject)));
 

@@ -2,7 +2,7 @@ using Xunit;
 
 // Level 1 from start to end: its tutorial, the end of the level with the medal and the progress
 // it saves (level 3 finished past its gold time for one without), and a game saved from the pause
-// menu and continued later from the main menu.
+// menu and continued later from the main menu; a level played after another starts its clock at zero.
 public class LevelFlowTests
 {
 	const string EndContinue = "click 862 374", PauseMenu = "click 84 629", PauseMainMenu = "click 487 232", Play = "click 745 557", Yes = "click 745 365";
@@ -78,6 +78,21 @@ public class LevelFlowTests
 			Assert.Contains("HighestLevelCompleted = 3\n", progress);
 			Assert.Contains("Gold = 0,0,0,0,", progress);
 			Assert.Contains("levelTime = 0,600,600,12,", progress);
+			Assert.DoesNotContain("Error:", output);
+		}
+	}
+
+	[Fact]
+	public void ALevelPlayedAfterAnotherStartsItsClockAtZero()
+	{
+		using (var run = new GameRun())
+		{
+			// 10 s on level 2 with its clock running, left through the pause menu; then level 1 (its lot
+			// 101 now numbered 107, at 339 544: building numbers keep rising across levels) is won in its own 6 s.
+			string output = run.Play(Steps.PlayUnlockedLevel(run, 2, ["click 101", "wait 0.1", "click 700 48", "wait 10", PauseMenu, "wait 0.1", "click 487 332", "wait 2",
+				.. Steps.PlayLevel(1)[2..], .. BuildHut("339 544"), "wait 20", "screen"]));
+			Assert.Contains("\"Gold medal time!\"", output);
+			Assert.Contains("levelTime = 0,6,", run.SaveFile("Alice/Episodes/FullGame"));
 			Assert.DoesNotContain("Error:", output);
 		}
 	}
