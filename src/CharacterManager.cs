@@ -278,6 +278,7 @@ public class CharacterManager
 		if(success == true) {
 			for(int i = 0; i < numberToDispatch; i++) {
 				// Reset for each member, so every member gets its own nearest search.
+				newCharacter = null;
 				int shortestDistance = int.MaxValue;
 				int nbCharFound = 0;
 				int distTemp = -1;

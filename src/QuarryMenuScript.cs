@@ -133,8 +133,8 @@ public class QuarryMenuScript : InGameButtonBase {
                     // the first one to arrive starts the digging.
                     mBuilding.SetAction(level1Action);
                     CharacterManager.Instance().DispatchCharacter(CharacterType.CharacterType_Worker, level1Action, requiredWorkers, mMenu.GetCurrentBuildingID());
-                    // The gold cost is held on the building, which applies it when the extraction
-                    // ends; the stone travels home with the workers.
+                    // The gold cost is taken at the click (ExpensePayload reserves it); the stone
+                    // travels home with the workers.
                     mBuilding.Payload = new ExpensePayload(goldCost, 0);
                     break;
                 case "worker_trade_2":

@@ -73,13 +73,6 @@ public class SanctuaryMenuScript : InGameButtonBase {
                 break;
         }
 
-        // The sanctuary trains one character or upgrade at a time, so every action is disabled
-        // while it is training, overriding the checks above.
-        if (mBuilding.GetCurrentState() is Building.StateInTraining)
-        {
-            mButtonObject.SetEnabled(false);
-        }
-
         base.UpdateButtonState();
     }
 

@@ -27,12 +27,14 @@ public class EconomyTests
 	{
 		using (var run = new GameRun())
 		{
-			// Level 3: the quarry is building 101; the first trade sends 1 worker for 10 gold, 5 s, 20 stone.
-			string output = run.Play(Steps.PlayUnlockedLevel(run, 3, "click 101", "wait 0.1", "click 600 48", "wait 8"));
+			// Level 3: the quarry is building 101; the third trade sends all 3 workers, each its own, for
+			// 40 gold and 10 s; each brings 100 stone home, and the trades are offered again.
+			string output = run.Play(Steps.PlayUnlockedLevel(run, 3, "click 101", "wait 0.1", "click 800 48", "wait 16", "click 101", "wait 0.1", "screen"));
 			string save = run.SaveFile("Alice/Gameplay");
-			Assert.Contains("GameStateGold = 990", save);
-			Assert.Contains("GameStateStone = 220", save);
+			Assert.Contains("GameStateGold = 960", save);
+			Assert.Contains("GameStateStone = 500", save);
 			Assert.Contains("GameStateAvailableWorkers = 3", save);
+			Assert.Contains("click Button(Clone)  800 48", output.Substring(output.LastIndexOf("> screen")));
 			Assert.DoesNotContain("Error:", output);
 		}
 	}
