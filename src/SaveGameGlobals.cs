@@ -56,6 +56,7 @@ public class SaveGameGlobals : SavableData
     {
         // Every folder of the save root that holds a profile file is a profile, named after the
         // folder. A deleted profile has lost its folder, so it is not found again.
+        List<SaveGameProfile> damaged = new List<SaveGameProfile>();
         if (Directory.Exists(PlatformConfig.GameSavePath))
         {
             foreach (string directory in Directory.GetDirectories(PlatformConfig.GameSavePath))
@@ -63,9 +64,27 @@ public class SaveGameGlobals : SavableData
                 if (File.Exists(directory + "/" + SaveGameProfile.FileName + ".txt"))
                 {
                     SaveGameProfile profile = new SaveGameProfile(Path.GetFileName(directory));
-                    Profiles[profile.Index] = profile;
+                    if (profile.IsCorrupted)
+                    {
+                        damaged.Add(profile);
+                    }
+                    else
+                    {
+                        Profiles[profile.Index] = profile;
+                    }
                 }
             }
+        }
+        // A damaged profile file has lost its slot: it takes the current slot when no profile holds
+        // it (the slot it most likely had), else the first free one.
+        foreach (SaveGameProfile profile in damaged)
+        {
+            profile.Index = Profiles.ContainsKey(CurrentProfileIndex) ? 0 : CurrentProfileIndex;
+            while (Profiles.ContainsKey(profile.Index))
+            {
+                profile.Index++;
+            }
+            Profiles[profile.Index] = profile;
         }
 
         if (Profiles.ContainsKey(CurrentProfileIndex))

@@ -71,6 +71,12 @@ public class SaveGameProfile : SavableData
 
     public SaveGameProfile(string profileName) : base(new WSPlayerPrefs(profileName + "/" + FileName))
     {
+        // A damaged profile file comes back as one consistent whole: every value, the slot index
+        // too, is reset (SaveGameGlobals gives it a free slot).
+        if (IsCorrupted)
+        {
+            InitValues();
+        }
         mProfileName = profileName;
         mGameplay = new SaveGameProfileGameplay(this);
 

@@ -35,6 +35,12 @@ public class SaveGameProfileEpisode : SavableData
 
     public SaveGameProfileEpisode(SaveGameProfile owner, string episodeName) : base(new WSPlayerPrefs(owner.ProfileName + "/" + FolderName + "/" + episodeName))
     {
+        // Damaged progress comes back as one consistent whole: the values read are reset too, since
+        // they depend on each other (LastLevelPlayed must be playable).
+        if (IsCorrupted)
+        {
+            InitValues();
+        }
     }
 
     /// <summary>

@@ -103,6 +103,36 @@ public class MenuTests
 			Assert.DoesNotContain("damaged", output);
 			Assert.Contains("\"Main menu\"", output);
 			Assert.DoesNotContain("Error:", output);
+
+			// Damaged progress (levels 1-3 completed, level 3 last played) is reset as a whole: Play
+			// starts the episode afresh, and the world map offers level 1 with no error.
+			run.Play(Steps.ToWorldMap("Alice"));
+			string episode = Path.Combine(run.DataPath, "Alice", "Episodes", "FullGame.txt");
+			File.WriteAllText(episode, File.ReadAllText(episode).Replace("HighestLevelCompleted = 0", "HighestLevelCompleted: 3").Replace("LastLevelPlayed = 1", "LastLevelPlayed = 3"));
+			output = run.Play(Steps.Start(Ok, "wait 0.1", Credits, "wait 2", "click FadeMask", "wait 1", "screen"));
+			Assert.Contains("click LevelButton1 ", output);
+			Assert.Contains("LastLevelPlayed = 1\n", run.SaveFile("Alice/Episodes/FullGame"));
+			Assert.DoesNotContain("Error:", output);
+		}
+	}
+
+	[Fact]
+	public void AProfileDamagedInItsSlotIsStillListed()
+	{
+		using (var run = new GameRun())
+		{
+			// Nefer in slot 0, then Tiye in slot 2, the current one; Tiye's slot is damaged.
+			run.Play(Steps.StartAs("Nefer", Profiles, "click 725 429", "wait 0.1", Steps.TypeName("Tiye"), "key Return"));
+			string profile = Path.Combine(run.DataPath, "Tiye", "Profile.txt");
+			File.WriteAllText(profile, File.ReadAllText(profile).Replace("Index = 2", "Index = two"));
+			string output = run.Play(Steps.Start(Ok, "wait 0.1", "screen", Profiles, "screen"));
+			string[] screens = output.Split("> screen");
+			Assert.Contains("\"Main menu\"", screens[1]);
+			Assert.Contains("\"Tiye\n0%\"", screens[1]);
+			Assert.Contains("\"Nefer (0%)\"", screens[2]);
+			Assert.Contains("\"Tiye (0%)\"", screens[2]);
+			Assert.Contains("Index = 2", run.SaveFile("Tiye/Profile"));
+			Assert.DoesNotContain("Error:", output);
 		}
 	}
 
