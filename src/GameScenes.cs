@@ -632,14 +632,19 @@ public class GameScenes
 	}
 
 	/// <summary>
-	/// The dialog text; it starts transparent and fades in with its box.
+	/// The dialog text; it starts transparent and fades in with its box: SetText replaces only the
+	/// tween's sprite alphas, so its text alpha entry plays each time the box fades in.
 	/// </summary>
 	private static void CreateScenarioDisplay()
 	{
 		GameObject display = new GameObject("ScenarioDisplay");
 		display.AddComponent<MeshRenderer>();
 		display.AddComponent<TextMesh>().font = LoadFont();
-		display.AddComponent<UnityTween>();
+		TweenAlphaObject textAlpha = new TweenAlphaObject();
+		textAlpha.ease = Ease.Linear;
+		textAlpha.tweenValue = 1f;
+		textAlpha.totalTime = 0.75f;
+		display.AddComponent<UnityTween>().alphas = new TweenAlphaObject[] { textAlpha };
 		display.AddComponent<ScenarioDisplay>().FontColor = GUIConstant.BLACK;
 	}
 

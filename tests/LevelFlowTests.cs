@@ -15,20 +15,22 @@ public class LevelFlowTests
 	}
 
 	[Fact]
-	public void TheTutorialLocksTheLotsUntilItIsReadOrSkipped()
+	public void TheTutorialTurnsOnePageAClickAndLocksTheLotsUntilItIsSkipped()
 	{
 		using (var run = new GameRun())
 		{
-			string output = run.Play(Steps.PlayUnlockedLevel(run, 1, "wait 1", "screen", "click 101", "wait 1", "screen",
-				"click ScenarioDisplay_skip", "wait 0.5", "click 101", "wait 0.5", "screen"));
+			string output = run.Play(Steps.PlayUnlockedLevel(run, 1, "click 101", "wait 1", "screen", "click ScenarioDisplay_continue", "wait 1", "screen",
+				"click ScenarioDisplay_skip", "wait 0.5", "screen", "click 101", "wait 0.5", "screen"));
 			string[] screens = output.Split("> screen");
+			// The lot clicked while the first page fades in stays shut.
 			Assert.Contains("\"Welcome! Your people need a town.\"", screens[1]);
-			// A click anywhere turns the page; the lot it fell on stays shut.
+			Assert.DoesNotContain("\"Lot\"", screens[1]);
+			// "Click to continue" turns one page; the text has faded in with its box.
 			Assert.Contains("\"Click a lot, then build a house on it.\"", screens[2]);
-			Assert.Contains("click ScenarioDisplay_skip", screens[2]);
-			Assert.DoesNotContain("\"Lot\"", screens[2]);
-			Assert.DoesNotContain("click ScenarioDisplay_continue", screens[3]);
-			Assert.Contains("\"Lot\"", screens[3]);
+			Assert.DoesNotContain("\"Welcome!", screens[2]);
+			// Skip, clear of "Click to continue", closes the dialog: its text is no longer seen.
+			Assert.DoesNotContain("ScenarioDisplay", screens[3]);
+			Assert.Contains("\"Lot\"", screens[4]);
 			Assert.DoesNotContain("Error:", output);
 		}
 	}

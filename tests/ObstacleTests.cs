@@ -92,7 +92,7 @@ public class ObstacleTests
 		string[] house = { "click 103", "wait 0.1", "click 700 48", "wait 0.1", "click 700 48" };
 		using (var run = new GameRun())
 		{
-			string output = run.Play(Steps.PlayUnlockedLevel(run, 5, [.. house, "wait 16.5", "screen",
+			string output = run.Play(Steps.PlayUnlockedLevel(run, 5, [.. house, "wait 16.4", "screen",
 				"drag 305 528 505 528 305 528 505 528 305 528 505 528 305 528", "wait 1", "screen"]));
 			string[] screens = output.Split("> screen");
 			Assert.Contains("\"210\"", screens[1]);

@@ -42,11 +42,13 @@ namespace UnityEngine
 			return true;
 		}
 
-		// A click at a screen point (pixels, origin bottom-left).
+		// A click at a screen point (pixels, origin bottom-left): pressed one frame, held the next, as a
+		// player's finger or mouse button is, and released on a third.
 		public static void Click(float x, float y)
 		{
 			Input.SetMouse(x, y, true);
 			GUI.Queue(MouseEvent(EventType.MouseDown, x, y));
+			Frame();
 			Frame();
 			Input.SetMouse(x, y, false);
 			GUI.Queue(MouseEvent(EventType.MouseUp, x, y));
@@ -113,7 +115,9 @@ namespace UnityEngine
 				TextMesh mesh = go.GetComponent<TextMesh>();
 				Renderer renderer = go.renderer;
 				Vector3 point;
-				if (mesh != null && !string.IsNullOrEmpty(mesh.text) && (renderer == null || renderer.enabled) && OnScreen(go, go.transform.position, out point))
+				// As a renderer, a fully transparent text is not seen.
+				if (mesh != null && !string.IsNullOrEmpty(mesh.text) && (renderer == null || renderer.enabled && (renderer.sharedMaterial == null || renderer.sharedMaterial.color.a > 0f))
+					&& OnScreen(go, go.transform.position, out point))
 					lines.Add(new KeyValuePair<Vector3, string>(point, "text  " + go.name + "  \"" + mesh.text + "\""));
 				GUIText guiText = go.GetComponent<GUIText>();
 				if (guiText != null && guiText.enabled && !string.IsNullOrEmpty(guiText.text))

@@ -205,7 +205,8 @@ namespace UnityEngine
 		public bool castShadows { get { return mCastShadows; } set { mCastShadows = value; } }
 		public bool receiveShadows { get { return mReceiveShadows; } set { mReceiveShadows = value; } }
 
-		// The first read gives the renderer its own copy of the shared material, as in Unity.
+		// The first read gives the renderer its own copy of the shared material, as in Unity; a
+		// material set here (often a loaded asset that other renderers use too) is copied the same way.
 		public Material material
 		{
 			get
@@ -221,7 +222,7 @@ namespace UnityEngine
 			set
 			{
 				mMaterial = value;
-				mOwnMaterial = value != null;
+				mOwnMaterial = false;
 			}
 		}
 
