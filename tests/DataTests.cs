@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -30,25 +31,28 @@ public class DataTests
 	[Fact]
 	public void EachShippedLevelIsBuiltFromTheWorldMap()
 	{
-		using (GameRun run = FourLevelsDone())
+		using (var run = new GameRun())
 		{
-			string profile = Path.Combine(run.DataPath, "Alice", "Profile.txt");
-			string unsaved = File.ReadAllText(profile);
-			for (int level = 1; level <= 5; level++)
+			// A profile that has completed levels 1 to 39 plays level 40, then each other level in turn, back
+			// to the world map each time through the pause menu (its Menu, then World map).
+			int[] levels = [40, .. Enumerable.Range(1, 39)];
+			string[] leave = ["screen", "click 84 629", "wait 0.1", "click 487 332", "wait 2"];
+			string output = BeforeQuit(run.Play(Steps.PlayUnlockedLevel(run, 40, [.. leave, .. levels.Skip(1).SelectMany(level => Steps.PlayLevel(level, leave)[2..])])));
+			string[] screens = output.Split("> screen");
+			for (int i = 0; i < levels.Length; i++)
 			{
-				// Quitting the last level saved it: without that save, Play goes to the world map.
-				File.WriteAllText(profile, unsaved);
-				string output = BeforeQuit(run.Play(Steps.Start(Steps.PlayLevel(level, "screen"))));
-				string file = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Configs", "Levels", "Level-" + level + ".txt"));
-				Assert.Contains("\"Level " + level + "\"", output);
+				string file = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Configs", "Levels", "Level-" + levels[i] + ".txt"));
+				Assert.Contains("\"Level " + levels[i] + "\"", screens[i + 1]);
 				// Each building is a clickable object named by its unique id.
 				Assert.Equal(Regex.Matches(file, @"^\[Building\]", RegexOptions.Multiline | RegexOptions.IgnoreCase).Count,
-					Regex.Matches(output, @"^click \d+ ", RegexOptions.Multiline).Count);
-				// A road to an unknown waypoint throws, a repeated road warns, a waypoint off its cell is an error.
-				Assert.DoesNotContain("Error:", output);
-				Assert.DoesNotContain("Warning:", output);
-				Assert.DoesNotContain("Unknown", output);
+					Regex.Matches(screens[i + 1], @"^click \d+ ", RegexOptions.Multiline).Count);
+				// Its objective is shown.
+				Assert.Matches("\"(Build|Upgrade|Gather|Finish) \\d+ ", screens[i + 1]);
 			}
+			// A road to an unknown waypoint throws, a repeated road warns, a waypoint off its cell is an error.
+			Assert.DoesNotContain("Error:", output);
+			Assert.DoesNotContain("Warning:", output);
+			Assert.DoesNotContain("Unknown", output);
 		}
 	}
 

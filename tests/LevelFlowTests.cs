@@ -122,6 +122,32 @@ public class LevelFlowTests
 			Assert.DoesNotContain("Error:", output);
 		}
 	}
+
+	[Fact]
+	public void Level40WonEndsTheGameWithTheLastCinematicTheCreditsAndThePyramidInTheCity()
+	{
+		using (var run = new GameRun())
+		{
+			// Levels 1 to 39 done, cinematics 1 to 4 watched: two workers raise level 40's monument (building 102).
+			string[] commands = Steps.PlayUnlockedLevel(run, 40, "click 102", "wait 0.1", "click 700 48", "wait 0.5", "click 700 48", "wait 20", "screen",
+				EndContinue, "wait 6", "click BackButton", "wait 5", "screen", "wait 5", "screen", "click 751 236", "wait 3", "screen");
+			string episode = run.DataPath + "/Alice/Episodes/FullGame.txt";
+			System.IO.File.WriteAllText(episode, System.IO.File.ReadAllText(episode).Replace("CinematicPlayed = 0,1,1,1,1,1", "CinematicPlayed = 0,1,1,1,1,0"));
+			string output = run.Play(commands);
+			string[] screens = output.Split("> screen");
+			Assert.Contains("\"Mission completed!\"", screens[1]);
+			// The first gold medal leads through the city, whose Continue plays the last cinematic, then the credits.
+			Assert.Contains("\"Your city will stand for ever.\"", screens[2]);
+			Assert.Contains("\"Credits\"", screens[3]);
+			// Their Back shows the city with the finished game's pyramid.
+			Assert.Contains("\"The city of Alice\"", screens[4]);
+			string progress = run.SaveFile("Alice/Episodes/FullGame");
+			Assert.Contains("HighestLevelCompleted = 40\n", progress);
+			Assert.Contains("CinematicPlayed = 0,1,1,1,1,1\n", progress);
+			Assert.Contains("PyramidAlreadyUnlocked = 1\n", progress);
+			Assert.DoesNotContain("Error:", output);
+		}
+	}
 }
 
 [CollectionDefinition("Eclipse", DisableParallelization = true)]
