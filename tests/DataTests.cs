@@ -33,11 +33,15 @@ public class DataTests
 	{
 		using (var run = new GameRun())
 		{
-			// A profile that has completed levels 1 to 39 plays level 40, then each other level in turn, back
-			// to the world map each time through the pause menu (its Menu, then World map).
-			int[] levels = [40, .. Enumerable.Range(1, 39)];
+			// A profile that has completed levels 1 to 39 (level 1 played last) plays each level in turn, back
+			// to the world map each time through the pause menu (its Menu, then World map); the map shows
+			// the level left, and the next one beside it.
+			int[] levels = [.. Enumerable.Range(1, 40)];
 			string[] leave = ["screen", "click 84 629", "wait 0.1", "click 487 332", "wait 2"];
-			string output = BeforeQuit(run.Play(Steps.PlayUnlockedLevel(run, 40, [.. leave, .. levels.Skip(1).SelectMany(level => Steps.PlayLevel(level, leave)[2..])])));
+			Steps.PlayUnlockedLevel(run, 40); // only its saves: the levels are played below
+			string episode = Path.Combine(run.DataPath, "Alice", "Episodes", "FullGame.txt");
+			File.WriteAllText(episode, File.ReadAllText(episode).Replace("LastLevelPlayed = 39", "LastLevelPlayed = 1"));
+			string output = BeforeQuit(run.Play(Steps.Start([.. Steps.PlayLevel(1, leave), .. levels.Skip(1).SelectMany(level => Steps.PlayLevel(level, leave)[2..])])));
 			string[] screens = output.Split("> screen");
 			for (int i = 0; i < levels.Length; i++)
 			{
