@@ -29,6 +29,9 @@ public static class Program
 				else if (!EngineHost.Click(argument))
 					Console.WriteLine("nothing to click named " + argument);
 				break;
+			case "move":
+				EngineHost.Move(float.Parse(numbers[0], CultureInfo.InvariantCulture), float.Parse(numbers[1], CultureInfo.InvariantCulture));
+				break;
 			case "drag":
 				EngineHost.Drag(Array.ConvertAll(numbers, n => float.Parse(n, CultureInfo.InvariantCulture)));
 				break;
@@ -56,7 +59,7 @@ public static class Program
 				Application.Quit();
 				break;
 			default:
-				Console.WriteLine("commands: click NAME | click X Y | drag X1 Y1 ... Xn Yn | key KEYCODE | type TEXT | wait SECONDS | screen | alert BUTTON | quit");
+				Console.WriteLine("commands: click NAME | click X Y | move X Y | drag X1 Y1 ... Xn Yn | key KEYCODE | type TEXT | wait SECONDS | screen | alert BUTTON | quit");
 				break;
 			}
 		}

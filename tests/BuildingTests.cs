@@ -2,7 +2,7 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The building jobs: select a building, build on a lot, upgrade and demolish a house, collect rent,
+// The building jobs: select a building, read what a menu button does and costs, build on a lot, upgrade and demolish a house, collect rent,
 // empty a temple, trade at the market, build an embellishment, and the road a worker walks. Level 2:
 // sanctuary 100, house 101, temple 102, market 103, lot 104 on the road A1-A5, lot 105 round the
 // corner A5-A6. Bottom-menu buttons are clicked by their point (y 48).
@@ -32,6 +32,25 @@ public class BuildingTests
 			Assert.DoesNotContain("click Button(Clone)", screens[3].Replace("click Button(Clone) \"Menu\"  84 629", ""));
 			Assert.DoesNotContain("\"Market\"", screens[3]);
 			Assert.Contains("\"Level 2\"", screens[3]);
+			Assert.DoesNotContain("Error:", output);
+		}
+	}
+
+	[Fact]
+	public void AMenuButtonTellsWhatItDoesAndCostsWhileThePointerIsOverIt()
+	{
+		using (var run = new GameRun())
+		{
+			// Level 1's lot: its house button tells the kinds of houses; in that menu, the hut button its
+			// title, gold cost (20), workers (1) and rent (10); the popup goes once the pointer leaves.
+			string output = run.Play(Steps.PlayUnlockedLevel(run, 1, "wait 1", "click ScenarioDisplay_skip", "wait 0.5", "click 101", "wait 0.5", "move 700 48", "screen",
+				"click 700 48", "wait 0.5", "move 600 48", "wait 0.1", "screen", "move 512 300", "screen"));
+			string[] screens = output.Split("> screen");
+			Assert.Contains("\"Houses\"", screens[1]);
+			Assert.Contains("\"A hut, a house or a villa: the bigger, the more rent it brings.\"", screens[1]);
+			Assert.Contains("\"Hut\"\ntext  TextLithosBlack(Clone)  \"20\"", screens[2]);
+			Assert.DoesNotContain("\"Hut\"", screens[3]);
+			Assert.DoesNotContain("\"20\"", screens[3]);
 			Assert.DoesNotContain("Error:", output);
 		}
 	}

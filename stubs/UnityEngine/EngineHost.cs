@@ -55,6 +55,13 @@ namespace UnityEngine
 			Frame();
 		}
 
+		// The pointer moves to a screen point with no button pressed, for one frame.
+		public static void Move(float x, float y)
+		{
+			Input.SetMouse(x, y, false);
+			Frame();
+		}
+
 		// A drag through screen points xy = x1 y1 ... xn yn: the mouse goes down at the first point, is
 		// held one frame at each point in turn, and is released at the last point on one more frame.
 		public static void Drag(float[] xy)
