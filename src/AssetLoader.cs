@@ -196,7 +196,7 @@ public partial class AssetLoader
         var node = obj.GetComponent<AssetBundleLoader>();
         // The waitable is added before loading starts so callers get it back while the load is
         // still running.
-        var waitable = node.gameObject.AddComponent<LoadingScreenWaitableObject>();
+        var waitable = node.gameObject.GetComponent<LoadingScreenWaitableObject>();
         node.BundleName = bundleName;
         node.LoadAssetBundle();
 
@@ -279,6 +279,11 @@ public partial class AssetLoader
         foreach (AssetBundleNode n in mAssetBundleLoaderList)
         {
             AssetBundle assetBundle = n.loader.Bundle;
+            if (assetBundle == null)
+            {
+                Debug.LogWarning("Asset bundle " + n.loader.BundleName + " has no data to fill tables from");
+                continue;
+            }
             // Every bundle must be done loading first; the Bundle of a loader that is still
             // loading is not guaranteed to be usable.
             UnityEngine.Object[] objectList = assetBundle.LoadAll();
