@@ -53,9 +53,10 @@ public class AudioPause : MonoBehaviour
         {
             foreach (AudioSource source in sources)
             {
-                // Play restarts each source, including one-shot sources whose clip was set only
-                // through PlayOneShot.
-                source.Play();
+                // Play resumes a paused source; one that is still playing is left alone, as Play
+                // would restart it.
+                if (!source.isPlaying)
+                    source.Play();
             }
         }
     }
