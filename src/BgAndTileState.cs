@@ -205,16 +205,17 @@ public class BgAndTileState : IDisposable, LevelDesigner.ILevelDesignerState
             while (!mFileDownloader.isDone)
             { }
             
-            if (mFileDownloader.texture != null)
+            Texture2D loadedTexture = mFileDownloader.texture;
+            if (loadedTexture != null)
             {
                 GameObject go = GameObject.Find("BackgroundLevel");
                 // The scale is read before SetTexture and restored after, so the file texture
                 // keeps the tiling the material had.
                 Vector2	texScale = go.renderer.material.GetTextureScale(mTextureName);
-                go.renderer.material.SetTexture(mTextureName, mFileDownloader.texture);
+                go.renderer.material.SetTexture(mTextureName, loadedTexture);
                 go.renderer.material.SetTextureScale(mTextureName, texScale);
 
-                mTextureLoadedFromFile = mFileDownloader.texture;
+                mTextureLoadedFromFile = loadedTexture;
             }
 
             mFileDownloader.Dispose();
