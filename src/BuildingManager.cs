@@ -71,8 +71,8 @@ public class BuildingManager
         building.SetUniqueID(mIDCount);
         mIDCount++;
 
-        // Adds onto the current counts without clearing them. Only Update zeroes them before a
-        // full recount.
+        // Zeroes the counts before the full recount so existing buildings are not counted twice.
+        ResetBuildingCount();
         UpdateBuildingsCount();
     }
 
@@ -89,6 +89,7 @@ public class BuildingManager
             mIDCount = building.GetUniqueID() + 1;
         }
 
+        ResetBuildingCount();
         UpdateBuildingsCount();
     }
 
@@ -525,11 +526,11 @@ public class BuildingManager
         {
             if (!temple.IsAccessible())
             {
-                return true;
+                return false;
             }
         }
 
-        return false;
+        return true;
     }
 
     //////////////////////////////////
