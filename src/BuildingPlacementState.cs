@@ -210,6 +210,7 @@ public class BuildingPlacementState : LevelDesigner.ILevelDesignerState
             {
                 BuildingItem bi = mSelectedBuilding as BuildingItem;
 
+                BuildingManager.Instance().RemoveBuildingByID(bi.mObject.GetUniqueID());
                 ld.mBuildingsList.Remove(bi.mObject);
                 mBuildingList.Remove(mSelectedBuilding);
 
