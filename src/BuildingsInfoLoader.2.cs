@@ -200,57 +200,57 @@ public class BuildingsInfoLoader : MonoBehaviour,IDisposable
 					SanctuaryBuildingInfo sanctuary = (SanctuaryBuildingInfo)building;
 					sanctuary.MaximumPriest          = Convert.ToInt32(begin_sections_values["MAXIMUM_PRIEST"]);
 					sanctuary.MaximumWorker          = Convert.ToInt32(begin_sections_values["MAXIMUM_WORKER"]);
-					// Unlike the shared fields, the type-specific floats here and in the quarry,
-					// market and thief blocks take no culture argument. They are read with the
-					// device's current culture, so "1.5" can fail or parse differently where the
-					// separator is ','.
-					sanctuary.HirePriestTimeInSecond = (float) Convert.ToDouble(begin_sections_values["HIREPRIESTTIMEINSECOND"]);
-					sanctuary.HireWorkerTimeInSecond = (float) Convert.ToDouble(begin_sections_values["HIREWORKERTIMEINSECOND"]);
+					// Like the shared fields, the type-specific floats here and in the quarry,
+					// market and thief blocks pass the invariant culture. They are read the same
+					// way whatever the device's current culture, so the config must use '.' as
+					// the separator.
+					sanctuary.HirePriestTimeInSecond = (float) Convert.ToDouble(begin_sections_values["HIREPRIESTTIMEINSECOND"], CultureInfo.InvariantCulture);
+					sanctuary.HireWorkerTimeInSecond = (float) Convert.ToDouble(begin_sections_values["HIREWORKERTIMEINSECOND"], CultureInfo.InvariantCulture);
 					sanctuary.HirePriestCost         = Convert.ToInt32(begin_sections_values["HIREPRIESTCOST"]);
 					sanctuary.HireWorkerCost         = Convert.ToInt32(begin_sections_values["HIREWORKERCOST"]);
 					sanctuary.CamelCost              = Convert.ToInt32(begin_sections_values["CAMELCOST"]);
 					sanctuary.ElephantCost           = Convert.ToInt32(begin_sections_values["ELEPHANTCOST"]);
-					sanctuary.TimeToSpruceToCamel    = (float) Convert.ToDouble(begin_sections_values["TIMETOSPRUCETOCAMELINSECONDS"]);
-					sanctuary.TimeToSpruceToElephant = (float) Convert.ToDouble(begin_sections_values["TIMETOSPRUCETOELEPHANTINSECONDS"]);
+					sanctuary.TimeToSpruceToCamel    = (float) Convert.ToDouble(begin_sections_values["TIMETOSPRUCETOCAMELINSECONDS"], CultureInfo.InvariantCulture);
+					sanctuary.TimeToSpruceToElephant = (float) Convert.ToDouble(begin_sections_values["TIMETOSPRUCETOELEPHANTINSECONDS"], CultureInfo.InvariantCulture);
 				}
 				else if(Convert.ToInt32(begin_sections_values["BUILDINGTYPEID"]) == (int)(BuildingTypeID.QUARRY))
 				{
 					// Three trade tiers each for the plain, camel and elephant variants, with four
 					// values per tier. Each key must be present or the field silently becomes 0.
 					QuarryBuildingInfo quarry = (QuarryBuildingInfo)building;
-					quarry.Trade_1_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_1_TIMEINSECOND"]);
+					quarry.Trade_1_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_1_TIMEINSECOND"], CultureInfo.InvariantCulture);
 					quarry.Trade_1_GoldCost = Convert.ToInt32(begin_sections_values["TRADE_1_GOLDCOST"]);
 					quarry.Trade_1_Stone = Convert.ToInt32(begin_sections_values["TRADE_1_STONE"]);
 					quarry.Trade_1_Required_Worker = Convert.ToInt32(begin_sections_values["TRADE_1_REQUIRED_WORKER"]);
-					quarry.Trade_2_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_2_TIMEINSECOND"]);
+					quarry.Trade_2_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_2_TIMEINSECOND"], CultureInfo.InvariantCulture);
 					quarry.Trade_2_GoldCost = Convert.ToInt32(begin_sections_values["TRADE_2_GOLDCOST"]);
 					quarry.Trade_2_Stone = Convert.ToInt32(begin_sections_values["TRADE_2_STONE"]);
 					quarry.Trade_2_Required_Worker = Convert.ToInt32(begin_sections_values["TRADE_2_REQUIRED_WORKER"]);
-					quarry.Trade_3_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_3_TIMEINSECOND"]);
+					quarry.Trade_3_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_3_TIMEINSECOND"], CultureInfo.InvariantCulture);
 					quarry.Trade_3_GoldCost = Convert.ToInt32(begin_sections_values["TRADE_3_GOLDCOST"]);
 					quarry.Trade_3_Stone = Convert.ToInt32(begin_sections_values["TRADE_3_STONE"]);
 					quarry.Trade_3_Required_Worker = Convert.ToInt32(begin_sections_values["TRADE_3_REQUIRED_WORKER"]);
-					quarry.Trade_1_Camel_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_1_CAMEL_TIMEINSECOND"]);
+					quarry.Trade_1_Camel_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_1_CAMEL_TIMEINSECOND"], CultureInfo.InvariantCulture);
 					quarry.Trade_1_Camel_GoldCost = Convert.ToInt32(begin_sections_values["TRADE_1_CAMEL_GOLDCOST"]);
 					quarry.Trade_1_Camel_Stone = Convert.ToInt32(begin_sections_values["TRADE_1_CAMEL_STONE"]);
 					quarry.Trade_1_Camel_Required_Worker = Convert.ToInt32(begin_sections_values["TRADE_1_CAMEL_REQUIRED_WORKER"]);
-					quarry.Trade_2_Camel_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_2_CAMEL_TIMEINSECOND"]);
+					quarry.Trade_2_Camel_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_2_CAMEL_TIMEINSECOND"], CultureInfo.InvariantCulture);
 					quarry.Trade_2_Camel_GoldCost = Convert.ToInt32(begin_sections_values["TRADE_2_CAMEL_GOLDCOST"]);
 					quarry.Trade_2_Camel_Stone = Convert.ToInt32(begin_sections_values["TRADE_2_CAMEL_STONE"]);
 					quarry.Trade_2_Camel_Required_Worker = Convert.ToInt32(begin_sections_values["TRADE_2_CAMEL_REQUIRED_WORKER"]);
-					quarry.Trade_3_Camel_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_3_CAMEL_TIMEINSECOND"]);
+					quarry.Trade_3_Camel_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_3_CAMEL_TIMEINSECOND"], CultureInfo.InvariantCulture);
 					quarry.Trade_3_Camel_GoldCost = Convert.ToInt32(begin_sections_values["TRADE_3_CAMEL_GOLDCOST"]);
 					quarry.Trade_3_Camel_Stone = Convert.ToInt32(begin_sections_values["TRADE_3_CAMEL_STONE"]);
 					quarry.Trade_3_Camel_Required_Worker = Convert.ToInt32(begin_sections_values["TRADE_3_CAMEL_REQUIRED_WORKER"]);
-					quarry.Trade_1_Elephant_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_1_ELEPHANT_TIMEINSECOND"]);
+					quarry.Trade_1_Elephant_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_1_ELEPHANT_TIMEINSECOND"], CultureInfo.InvariantCulture);
 					quarry.Trade_1_Elephant_GoldCost = Convert.ToInt32(begin_sections_values["TRADE_1_ELEPHANT_GOLDCOST"]);
 					quarry.Trade_1_Elephant_Stone = Convert.ToInt32(begin_sections_values["TRADE_1_ELEPHANT_STONE"]);
 					quarry.Trade_1_Elephant_Required_Worker = Convert.ToInt32(begin_sections_values["TRADE_1_ELEPHANT_REQUIRED_WORKER"]);
-					quarry.Trade_2_Elephant_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_2_ELEPHANT_TIMEINSECOND"]);	
+					quarry.Trade_2_Elephant_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_2_ELEPHANT_TIMEINSECOND"], CultureInfo.InvariantCulture);
 					quarry.Trade_2_Elephant_GoldCost = Convert.ToInt32(begin_sections_values["TRADE_2_ELEPHANT_GOLDCOST"]);
 					quarry.Trade_2_Elephant_Stone = Convert.ToInt32(begin_sections_values["TRADE_2_ELEPHANT_STONE"]);
 					quarry.Trade_2_Elephant_Required_Worker = Convert.ToInt32(begin_sections_values["TRADE_2_ELEPHANT_REQUIRED_WORKER"]);
-					quarry.Trade_3_Elephant_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_3_ELEPHANT_TIMEINSECOND"]);
+					quarry.Trade_3_Elephant_TimeInSecond = (float) Convert.ToDouble(begin_sections_values["TRADE_3_ELEPHANT_TIMEINSECOND"], CultureInfo.InvariantCulture);
 					quarry.Trade_3_Elephant_GoldCost = Convert.ToInt32(begin_sections_values["TRADE_3_ELEPHANT_GOLDCOST"]);
 					quarry.Trade_3_Elephant_Stone = Convert.ToInt32(begin_sections_values["TRADE_3_ELEPHANT_STONE"]);
 					quarry.Trade_3_Elephant_Required_Worker = Convert.ToInt32(begin_sections_values["TRADE_3_ELEPHANT_REQUIRED_WORKER"]);
@@ -261,24 +261,24 @@ public class BuildingsInfoLoader : MonoBehaviour,IDisposable
 					// Read as an integer, so a fractional value such as "2.5" throws
 					// FormatException.
 					market.TimeBeforeDeal = Convert.ToInt32(begin_sections_values["TIMEBEFOREDEAL"]);
-					market.TradeBadStonePercentage1 = (float) Convert.ToDouble(begin_sections_values["TRADEBADSTONEPERCENTAGE1"]);
-					market.TradeBadStonePercentage2 = (float) Convert.ToDouble(begin_sections_values["TRADEBADSTONEPERCENTAGE2"]);
-					market.TradeBadStonePercentage3 = (float) Convert.ToDouble(begin_sections_values["TRADEBADSTONEPERCENTAGE3"]);
-					market.TradeBadGoldMultiplier1 = (float) Convert.ToDouble(begin_sections_values["TRADEBADGOLDMULTIPLIER1"]);
-					market.TradeBadGoldMultiplier2 = (float) Convert.ToDouble(begin_sections_values["TRADEBADGOLDMULTIPLIER2"]);
-					market.TradeBadGoldMultiplier3 = (float) Convert.ToDouble(begin_sections_values["TRADEBADGOLDMULTIPLIER3"]);
-					market.TradeBestStonePercentage1 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTSTONEPERCENTAGE1"]);
-					market.TradeBestStonePercentage2 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTSTONEPERCENTAGE2"]);
-					market.TradeBestStonePercentage3 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTSTONEPERCENTAGE3"]);
-					market.TradeBestGoldMultiplier1 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTGOLDMULTIPLIER1"]);
-					market.TradeBestGoldMultiplier2 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTGOLDMULTIPLIER2"]);
-					market.TradeBestGoldMultiplier3 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTGOLDMULTIPLIER3"]);
-					market.TradeMaxStonePercentage1 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXSTONEPERCENTAGE1"]);
-					market.TradeMaxStonePercentage2 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXSTONEPERCENTAGE2"]);
-					market.TradeMaxStonePercentage3 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXSTONEPERCENTAGE3"]);
-					market.TradeMaxGoldMultiplier1 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXGOLDMULTIPLIER1"]);
-					market.TradeMaxGoldMultiplier2 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXGOLDMULTIPLIER2"]);
-					market.TradeMaxGoldMultiplier3 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXGOLDMULTIPLIER3"]);
+					market.TradeBadStonePercentage1 = (float) Convert.ToDouble(begin_sections_values["TRADEBADSTONEPERCENTAGE1"], CultureInfo.InvariantCulture);
+					market.TradeBadStonePercentage2 = (float) Convert.ToDouble(begin_sections_values["TRADEBADSTONEPERCENTAGE2"], CultureInfo.InvariantCulture);
+					market.TradeBadStonePercentage3 = (float) Convert.ToDouble(begin_sections_values["TRADEBADSTONEPERCENTAGE3"], CultureInfo.InvariantCulture);
+					market.TradeBadGoldMultiplier1 = (float) Convert.ToDouble(begin_sections_values["TRADEBADGOLDMULTIPLIER1"], CultureInfo.InvariantCulture);
+					market.TradeBadGoldMultiplier2 = (float) Convert.ToDouble(begin_sections_values["TRADEBADGOLDMULTIPLIER2"], CultureInfo.InvariantCulture);
+					market.TradeBadGoldMultiplier3 = (float) Convert.ToDouble(begin_sections_values["TRADEBADGOLDMULTIPLIER3"], CultureInfo.InvariantCulture);
+					market.TradeBestStonePercentage1 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTSTONEPERCENTAGE1"], CultureInfo.InvariantCulture);
+					market.TradeBestStonePercentage2 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTSTONEPERCENTAGE2"], CultureInfo.InvariantCulture);
+					market.TradeBestStonePercentage3 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTSTONEPERCENTAGE3"], CultureInfo.InvariantCulture);
+					market.TradeBestGoldMultiplier1 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTGOLDMULTIPLIER1"], CultureInfo.InvariantCulture);
+					market.TradeBestGoldMultiplier2 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTGOLDMULTIPLIER2"], CultureInfo.InvariantCulture);
+					market.TradeBestGoldMultiplier3 = (float) Convert.ToDouble(begin_sections_values["TRADEBESTGOLDMULTIPLIER3"], CultureInfo.InvariantCulture);
+					market.TradeMaxStonePercentage1 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXSTONEPERCENTAGE1"], CultureInfo.InvariantCulture);
+					market.TradeMaxStonePercentage2 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXSTONEPERCENTAGE2"], CultureInfo.InvariantCulture);
+					market.TradeMaxStonePercentage3 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXSTONEPERCENTAGE3"], CultureInfo.InvariantCulture);
+					market.TradeMaxGoldMultiplier1 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXGOLDMULTIPLIER1"], CultureInfo.InvariantCulture);
+					market.TradeMaxGoldMultiplier2 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXGOLDMULTIPLIER2"], CultureInfo.InvariantCulture);
+					market.TradeMaxGoldMultiplier3 = (float) Convert.ToDouble(begin_sections_values["TRADEMAXGOLDMULTIPLIER3"], CultureInfo.InvariantCulture);
 					market.Trade_1_StoneCost = Convert.ToInt32(begin_sections_values["TRADE_1_STONECOST"]);
 					market.Trade_1_Gold = Convert.ToInt32(begin_sections_values["TRADE_1_GOLD"]);
 					market.Trade_2_StoneCost = Convert.ToInt32(begin_sections_values["TRADE_2_STONECOST"]);
@@ -298,12 +298,12 @@ public class BuildingsInfoLoader : MonoBehaviour,IDisposable
 					// Entered for every id from THIEFFIRST to THIEFLAST, so all thief variants
 					// share these keys.
 					ThiefBuildingInfo thief = (ThiefBuildingInfo)building;
-					thief.Speed                       = (float) Convert.ToDouble(begin_sections_values["SPEED"]);
-					thief.MinimumFrequencyInSeconds   = (float) Convert.ToDouble(begin_sections_values["MINIMUMFREQUENCYINSECONDS"]);
-					thief.MaximumFrequencyInSeconds   = (float) Convert.ToDouble(begin_sections_values["MAXIMUMFREQUENCYINSECONDS"]);
-					thief.TimeToStealInSeconds        = (float) Convert.ToDouble(begin_sections_values["TIMETOSTEALINSECONDS"]);
+					thief.Speed                       = (float) Convert.ToDouble(begin_sections_values["SPEED"], CultureInfo.InvariantCulture);
+					thief.MinimumFrequencyInSeconds   = (float) Convert.ToDouble(begin_sections_values["MINIMUMFREQUENCYINSECONDS"], CultureInfo.InvariantCulture);
+					thief.MaximumFrequencyInSeconds   = (float) Convert.ToDouble(begin_sections_values["MAXIMUMFREQUENCYINSECONDS"], CultureInfo.InvariantCulture);
+					thief.TimeToStealInSeconds        = (float) Convert.ToDouble(begin_sections_values["TIMETOSTEALINSECONDS"], CultureInfo.InvariantCulture);
 					thief.GoldPossesed                = Convert.ToInt32(begin_sections_values["GOLDPOSSESED"]);
-					thief.TimeToGetBackMoneyInSeconds = (float) Convert.ToDouble(begin_sections_values["TIMETOGETBACKMONEYINSECONDS"]);
+					thief.TimeToGetBackMoneyInSeconds = (float) Convert.ToDouble(begin_sections_values["TIMETOGETBACKMONEYINSECONDS"], CultureInfo.InvariantCulture);
 					thief.MaximumGoldStolen           = Convert.ToInt32(begin_sections_values["MAXIMUMGOLDSTOLEN"]);
 					// Writes indices 0 to 2, so ThiefSkinChances must already hold at least three
 					// entries or this throws IndexOutOfRangeException.
@@ -313,7 +313,7 @@ public class BuildingsInfoLoader : MonoBehaviour,IDisposable
 				}
 				else if(Convert.ToInt32(begin_sections_values["BUILDINGTYPEID"]) >= (int)(BuildingTypeID.PORT_BEGIN) && Convert.ToInt32(begin_sections_values["BUILDINGTYPEID"]) <= (int)(BuildingTypeID.PORT_END))
 				{
-					// Port timings, unlike the other type-specific floats, pass the invariant
+					// Port timings, like the other type-specific floats, pass the invariant
 					// culture, so '.' is required here.
 					PortBuildingInfo port = (PortBuildingInfo)building;
 					port.ActivationCostInGold = Convert.ToInt32(begin_sections_values["ACTIVATIONCOSTINGOLD"]);
