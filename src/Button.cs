@@ -246,8 +246,19 @@ public class Button : MonoBehaviour
 			}
 		}
 		
+		/// <summary>
+		/// A copy keeps the source's text object until Init(Button) makes its own.
+		/// </summary>
+		public TextLabel Copy()
+		{
+			return (TextLabel)MemberwiseClone();
+		}
+		
 		public void Init(Button button)
 		{
+			if(buttonText != null && buttonText.transform.parent == button.transform) {
+				Destroy(buttonText);
+			}
 			buttonText = Instantiate(AssetLoader.Load<GameObject>(textMeshPrefab)) as GameObject;
 			textMesh = buttonText.GetComponent<TextMesh>();
 			textMesh.renderer.material = material;
@@ -308,7 +319,7 @@ public class Button : MonoBehaviour
 	
 	/// <summary>
 	/// Rebuilds the first overlay set and reapplies layers and positions to every sprite. An empty
-	/// name leaves that overlay state unset.
+	/// normal name leaves the overlay unset; other empty names reuse the normal overlay image.
 	/// </summary>
 	public void AddOverlay(string normalOverlaySpriteName, string downOverlaySpriteName, string overOverlaySpriteName, string disableOverlaySpriteName, Vector2 overlayOffset)
 	{
@@ -408,21 +419,27 @@ public class Button : MonoBehaviour
 	
 	private void CreateOverlay()
 	{
-		// Empty or null names create no sprite, so the field stays null after ClearSpriteOverlay.
+		// An empty normal name creates no overlay; other empty names reuse the normal overlay image.
 		if(!string.IsNullOrEmpty(NormalOverlaySpriteName)) {
 			mNormalOverlayButtonSprite = SpriteSet.InstanciateSprite(NormalOverlaySpriteName);
 		}
 		
 		if(!string.IsNullOrEmpty(DownOverlaySpriteName)) {
 			mDownOverlayButtonSprite = SpriteSet.InstanciateSprite(DownOverlaySpriteName);
+		} else if(mNormalOverlayButtonSprite != null) {
+			mDownOverlayButtonSprite = SpriteSet.InstanciateSprite(NormalOverlaySpriteName);
 		}
 			
 		if(!string.IsNullOrEmpty(OverOverlaySpriteName)) {
 			mOverOverlayButtonSprite = SpriteSet.InstanciateSprite(OverOverlaySpriteName);
+		} else if(mNormalOverlayButtonSprite != null) {
+			mOverOverlayButtonSprite = SpriteSet.InstanciateSprite(NormalOverlaySpriteName);
 		}
 				
 		if(!string.IsNullOrEmpty(DisabledOverlaySpriteName)) {
 			mDisabledOverlayButtonSprite = SpriteSet.InstanciateSprite(DisabledOverlaySpriteName);
+		} else if(mNormalOverlayButtonSprite != null) {
+			mDisabledOverlayButtonSprite = SpriteSet.InstanciateSprite(NormalOverlaySpriteName);
 		}
 	}
 	
@@ -434,21 +451,27 @@ public class Button : MonoBehaviour
 		
 		if(!string.IsNullOrEmpty(SecondDownOverlaySpriteName)) {
 			mSecondDownOverlayButtonSprite = SpriteSet.InstanciateSprite(SecondDownOverlaySpriteName);
+		} else if(mSecondNormalOverlayButtonSprite != null) {
+			mSecondDownOverlayButtonSprite = SpriteSet.InstanciateSprite(SecondNormalOverlaySpriteName);
 		}
 			
 		if(!string.IsNullOrEmpty(SecondOverOverlaySpriteName)) {
 			mSecondOverOverlayButtonSprite = SpriteSet.InstanciateSprite(SecondOverOverlaySpriteName);
+		} else if(mSecondNormalOverlayButtonSprite != null) {
+			mSecondOverOverlayButtonSprite = SpriteSet.InstanciateSprite(SecondNormalOverlaySpriteName);
 		}
 				
 		if(!string.IsNullOrEmpty(SecondDisabledOverlaySpriteName)) {
 			mSecondDisabledOverlayButtonSprite = SpriteSet.InstanciateSprite(SecondDisabledOverlaySpriteName);
+		} else if(mSecondNormalOverlayButtonSprite != null) {
+			mSecondDisabledOverlayButtonSprite = SpriteSet.InstanciateSprite(SecondNormalOverlaySpriteName);
 		}
 	}
 	
 	public void Init(Button button, Vector2 screenPos)
 	{
-		// TextLabel is a class, so the source button and this one share the same label instance.
-		textLabel  = button.textLabel;
+		// The label settings are copied so that each button owns its own text object.
+		textLabel  = button.textLabel.Copy();
 		Init(button.NormalSpriteName,button.DownSpriteName,button.OverSpriteName,button.DisabledSpriteName,screenPos,button.mAssociatedAction,button.mSubMenuID,button.ButtonIsEnable, button.mHasResourcePopup, button.mHasTextPopup, button.mTooltipTitleID, button.mTooltipTextID);
 	}
 	
