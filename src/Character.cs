@@ -1115,6 +1115,10 @@ public abstract class Character : MonoBehaviour
 
         RouteEngine.Location origin = PrevLocation;
         mPath = CalculatePathToDestination(origin, GetSanctuaryLocation());
+        if (State is CharacterStateInAction)
+        {
+            State.UpdateActionSound();
+        }
         mNextControlPoint = 0;
         State = new CharacterStateRunning_Backhome();
         AudioManager.FadeOutAndDestroyLoopingSFX(mLoopingBuildSFX, 0.5f);
@@ -1199,8 +1203,8 @@ public abstract class Character : MonoBehaviour
         //We want AT LEAST a game object on the road!
         //we first go a proper direction normal
         int index = mNextControlPoint + 1;
-        // If every node matched the current position, mNextControlPoint equals mPath.Count and
-        // this index is out of range.
+        // If every node matched the current position, there is no next node to adjust toward.
+        if (mNextControlPoint >= mPath.Count) return;
         RouteEngine.Location cur = mPath [mNextControlPoint];
         while (index < mPath.Count)
         {
