@@ -82,6 +82,7 @@ public class DLCConfig : MonoBehaviour, IDisposable {
 		}
 		// Set after the loop, so it equals the number of slots written.
 		SaveGameGlobals.Instance.DLCAmount = index;
+		SaveGameGlobals.Instance.Save();
 	}
 	
 	private static void LoadDLCContents() {
