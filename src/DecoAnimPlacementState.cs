@@ -106,17 +106,17 @@ public class DecoAnimPlacementState : LevelDesigner.ILevelDesignerState
             DecorAnimStringPair dsp = mDecorSelection as DecorAnimStringPair;
             mSelectedAnim = dsp.mDecorAnim;
 
-            // No break: the last list entry whose sprite name matches wins, so the sprite list may
-            // highlight a different animation of the same sprite than the one in use.
+            // The first list entry whose sprite and animation names both match is highlighted.
             foreach( object o in mAnimationList )
             {
                 string animName = (o as AnimationSpriteValues).mSpriteName;
-                if( animName == mSelectedAnim.GetAnimInfo().spriteName )
+                if( animName == mSelectedAnim.GetAnimInfo().spriteName && (o as AnimationSpriteValues).mAnimationName == mSelectedAnim.GetAnimInfo().animName )
                 {
                     mSelectedDecorationAnim = o;
                     // Recording the match as the previous value keeps the selection itself from
                     // being read as a sprite change on the next frame.
                     mPreviousDecorationAnim = mSelectedDecorationAnim;
+                    break;
                 }
             }
 
@@ -660,6 +660,7 @@ public class DecoAnimPlacementState : LevelDesigner.ILevelDesignerState
         mDecorSelection = null;
 
         ClearSelection();
+        mSelectedAnim = null;
     }
 
     /// <summary>
