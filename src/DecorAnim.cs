@@ -78,6 +78,11 @@ public class DecorAnim : MonoBehaviour
 		}
 	}
 	
+	void OnDestroy()
+	{
+		Disable();
+	}
+	
 	private void Disable()
 	{
 		if(mLoopSound != null)

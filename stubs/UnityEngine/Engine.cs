@@ -378,6 +378,8 @@ namespace UnityEngine
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb != null && mb.awoken && mb.enabled && c.gameObject.live && c.gameObject.activeInHierarchy)
 					Call(mb, "OnDisable");
+				if (mb != null && mb.awoken)
+					Call(mb, "OnDestroy");
 				c.gameObject.components.Remove(c);
 				c.destroyed = true;
 			}
@@ -391,8 +393,13 @@ namespace UnityEngine
 		{
 			foreach (Transform child in go.transform.children.ToArray())
 				MarkDestroyed(child.gameObject);
-			foreach (Component c in go.components)
+			foreach (Component c in go.components.ToArray())
+			{
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (mb != null && mb.awoken)
+					Call(mb, "OnDestroy");
 				c.destroyed = true;
+			}
 			go.destroyed = true;
 			sRemoved = true;
 		}
