@@ -424,13 +424,14 @@ public class DecorationPlacementState : LevelDesigner.ILevelDesignerState {
             mSelectedDecorationLayer = StringUtils.ClearNonIntegerInString(mSelectedDecorationLayer);
             mSelectedDecorationLayer = GUILayout.TextField(mSelectedDecorationLayer);
             mSelectedDecorationLayer = StringUtils.ClearNonIntegerInString(mSelectedDecorationLayer);
-            // The layer is applied only when the text changed this frame. Empty text reaches
-            // int.Parse and throws.
+            // The layer is applied only when the text changed this frame. Text that does not parse
+            // sets layer 0.
             if (oldDepth != mSelectedDecorationLayer)
             {
-                if (mSelectedDecorationLayer != null)
+                int parsedLayer;
+                if (mSelectedDecorationLayer != null && int.TryParse(mSelectedDecorationLayer, out parsedLayer))
                 {
-                    SetSelectedLayer(int.Parse(mSelectedDecorationLayer));
+                    SetSelectedLayer(parsedLayer);
                 }
                 else
                 {
@@ -474,6 +475,7 @@ public class DecorationPlacementState : LevelDesigner.ILevelDesignerState {
         // The selection is cleared before ClearSelection runs, so on re-entry it starts empty.
         mDecorSelection = null;
         ClearSelection();
+        mSelectedSprite = null;
     }
 	
 	void FillDecorList(LevelDesigner ld)
