@@ -299,7 +299,7 @@ public class EclipseHandler
             timer.startTime();
             foreach (Material material in eh.AffectedMaterials)
             {
-                material.color = start;
+                material.color = new Color( start.r, start.g, start.b, material.color.a );
             }
         }
         
@@ -326,7 +326,8 @@ public class EclipseHandler
         
         public void MaterialAdded( EclipseHandler eh, Material material )
         {
-            material.color = CurrentColor();
+            Color newColor = CurrentColor();
+            material.color = new Color( newColor.r, newColor.g, newColor.b, material.color.a );
         }
         
         public void EclipseTerminated( EclipseHandler eh )                

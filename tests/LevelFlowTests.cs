@@ -205,7 +205,8 @@ public class EclipseTests
 			ScenarioManager.SkipScenario();
 			Assert.Equal(0.920, Play(material, 2.5f).r, 3);
 			UnityEngine.Color after = Play(material, 3);
-			Assert.Equal(new[] { 1f, 1f, 1f }, new[] { after.r, after.g, after.b });
+			// White again, and as opaque as before: the ground does not vanish.
+			Assert.Equal(new[] { 1f, 1f, 1f, 1f }, new[] { after.r, after.g, after.b, after.a });
 		}
 		finally
 		{
