@@ -3,14 +3,16 @@ using UnityEngine;
 public static class GuiUtils {
 
 	/// <summary>
-	/// Call this on every OnGUI pass. int.Parse throws when the field holds no digits or the number
-	/// is too large for an int.
+	/// Call this on every OnGUI pass. When the field holds no digits or the number is too large
+	/// for an int, the previous value is kept.
 	/// </summary>
 	public static int BuildTextLabelPair(string key, int val) {
         GUILayout.BeginHorizontal();
         GUILayout.Label(key + ": ");
         string buff = GUILayout.TextField(val.ToString());
-        val = int.Parse(StringUtils.ClearNonNumericInString(buff));
+        int parsed;
+        if (int.TryParse(StringUtils.ClearNonNumericInString(buff), out parsed))
+            val = parsed;
         GUILayout.EndHorizontal();
 
 		return val;
@@ -23,7 +25,9 @@ public static class GuiUtils {
         GUILayout.BeginHorizontal();
         GUILayout.Label(labelname + ": ");
         string buff = GUILayout.TextField(val.ToString());
-        val = int.Parse(StringUtils.ClearNonNumericInString(buff));
+        int parsed;
+        if (int.TryParse(StringUtils.ClearNonNumericInString(buff), out parsed))
+            val = parsed;
         GUILayout.EndHorizontal();
 		
 		return val;
