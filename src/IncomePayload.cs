@@ -50,8 +50,10 @@ public class IncomePayload:IPayload {
 	}
 	
 	public void Apply() {
-		if(IsDelivered)
+		if(IsDelivered) {
 			Debug.LogWarning("Payload was already delivered!");
+			return;
+		}
 		ResourceManager.Instance().ChangeGoldRessource(Gold);
 		ResourceManager.Instance().ChangeStoneRessource(Stones);
 		IsDelivered = true;
