@@ -457,9 +457,9 @@ public class LevelDesigner : MonoBehaviour, IDisposable
         datatoSave.Add(new Node(NodeType.Value, "Ground", mTextures["Ground"] as string));
         datatoSave.Add(new Node(NodeType.Value, "Water", mTextures["Water"] as string));
         datatoSave.Add(new Node(NodeType.Value, "WaterMask", mTextures["WaterMask"] as string));
-        datatoSave.Add(new Node(NodeType.Value, "PosX", mBackground.transform.position.x.ToString()));
-        datatoSave.Add(new Node(NodeType.Value, "PosY", mBackground.transform.position.y.ToString()));
-        datatoSave.Add(new Node(NodeType.Value, "PosZ", mBackground.transform.position.z.ToString()));
+        datatoSave.Add(new Node(NodeType.Value, "PosX", mBackground.transform.position.x.ToString(CultureInfo.InvariantCulture)));
+        datatoSave.Add(new Node(NodeType.Value, "PosY", mBackground.transform.position.y.ToString(CultureInfo.InvariantCulture)));
+        datatoSave.Add(new Node(NodeType.Value, "PosZ", mBackground.transform.position.z.ToString(CultureInfo.InvariantCulture)));
         datatoSave.Add(new Node(NodeType.Section_end, "BACKGROUND"));
     }
 
