@@ -344,8 +344,8 @@ public class LevelElementFactory
 		info.minFrequency = Convert.ToInt32(element["MINFREQUENCY"]);
 		info.maxFrequency = Convert.ToInt32(element["MAXFREQUENCY"]);
 		info.layer = Convert.ToInt32(element["LAYER"]);
-		// Unlike the positions, the speed is parsed with the current culture.
-		info.speedVariation = (float)Convert.ToDouble(element["SPEED"]);
+		// Like the positions, the speed is parsed with the invariant culture.
+		info.speedVariation = (float)Convert.ToDouble(element["SPEED"], CultureInfo.InvariantCulture);
 		
 		da.SetAnimInfo(info);
 		
