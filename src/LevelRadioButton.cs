@@ -238,6 +238,7 @@ public class LevelRadioButton : MonoBehaviour
         selected = true;
         if (newunlock != null && newunlock.TweenIsDone)
         {
+            tweenStarted = true;
             StopTweens();
             TweenButton();
             TweenText();
