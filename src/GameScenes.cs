@@ -14,7 +14,7 @@ public class GameScenes
 	public static readonly string[] SceneNames =
 	{
 		"Init", "Menu", "EpisodeInit", "WorldMap", "LoadingScreen", "LevelLoader", "MetaGoal", "Cinematic",
-		"TrophyRoom", "Survey", "LevelEditorLoader"
+		"TrophyRoom", "Survey", "LevelEditorLoader", "DefaultTextures"
 	};
 
 	/// <summary>
@@ -116,6 +116,13 @@ public class GameScenes
 		timer.AddComponent<LoadingTimer>();
 
 		new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+	}
+
+	/// <summary>
+	/// Loaded beside the loading screen to hold the default textures; with no art here it is empty.
+	/// </summary>
+	public void Scene_DefaultTextures()
+	{
 	}
 
 	/// <summary>

@@ -40,7 +40,7 @@ public class LoadingScreen : MonoBehaviour
             else
             {
                 // With no asset bundle loaders, the stage reports full, and the check below
-                // matches 0 == 0, so it hands over to tips on the first frame.
+                // matches 0 == 0, so it hands over to the texture stages on the first frame.
                 mProgress = 100;
                 if (mAssetBundleLoaderList.Count > 0)
                 {
@@ -51,7 +51,15 @@ public class LoadingScreen : MonoBehaviour
             // The stage moves on only when every listed loader reports done.
             if (assetBundlesDone == assetBundles)
             {
-                ls.ChangeState(new TipsLoadingState());
+                if (ls.mLoadDefaultTextures)
+                {
+                    ls.ChangeState(new DefaultTextureLoadingState());
+                }
+                else
+                {
+                    ls.mDefaultTexturesPercent = 100;
+                    ls.ChangeState(new SpecificTextureLoadingState());
+                }
             }
         }
 
