@@ -475,9 +475,9 @@ public class MenuGUIAnimatedObject
 		translations[translations.Length - 1] = tro;
 		mTweenArray[av.TweenComponentID].positions = translations;
 
-		// Unlike the other tween adders, only exactly 0, 0 loops here. The -1, -1 default of the
-		// overload makes a trigger entry that fires on every frame, because the wait is -1.
-		if(minFrequency == maxFrequency && minFrequency == 0)
+		// As in the other tween adders, equal bounds that are zero or below start the tween
+		// looping right away, including the -1, -1 default of the overload.
+		if(minFrequency == maxFrequency && minFrequency <= 0)
 		{
 			mTweenArray[av.TweenComponentID].enabled = true;
 			mTweenArray[av.TweenComponentID].loopArray = true;
