@@ -28,7 +28,7 @@ public class Music : MonoBehaviour {
             if (pause)
             {
                 // The position is saved because Stop rewinds the track.
-                this.time = audio.time;
+                if (audio.isPlaying) this.time = audio.time;
                 audio.Stop();
             }
             else
