@@ -255,32 +255,32 @@ public class Objective
 
     /// <summary>
     /// The priority order must stay aligned with GetFirstRequiredBuildingType for building fields.
-    /// Resource and worker fields come first here but have no building type there. A goal that sets
-    /// gold and houses therefore pairs the gold value with a house type.
+    /// Resource and worker fields come first here but have no building type there. They, like port
+    /// and special buildings, are therefore returned only when no building type is required.
     /// </summary>
     public int GetFirstRequiredValue()
     {
-        if (mRequiredGold != 0)
+        if (mRequiredGold != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
         {
             return mRequiredGold;
         }
         
-        if (mRequiredStone != 0)
+        if (mRequiredStone != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
         {
             return mRequiredStone;
         }
         
-        if (mRequiredJoy != 0)
+        if (mRequiredJoy != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
         {
             return mRequiredJoy;
         }
         
-        if (mRequiredBuilder != 0)
+        if (mRequiredBuilder != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
         {
             return mRequiredBuilder;
         }
         
-        if (mRequiredPriest != 0)
+        if (mRequiredPriest != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
         {
             return mRequiredPriest;
         }
@@ -348,7 +348,7 @@ public class Objective
             return mRequiredHouseLevel3_3;
         }
         
-        if (mRequiredSpecialBuilding != 0)
+        if (mRequiredSpecialBuilding != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
         {
             return mRequiredSpecialBuilding;
         }
@@ -368,7 +368,7 @@ public class Objective
             return mRequiredTemple;
         }
         
-        if (mRequiredPort != 0)
+        if (mRequiredPort != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
         {
             return mRequiredPort;
         }
