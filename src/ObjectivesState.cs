@@ -185,7 +185,7 @@ public class ObjectivesState : LevelDesigner.ILevelDesignerState {
 
     /// <summary>
     /// A non-zero value is drawn in magenta so that active requirements stand out. Clearing the
-    /// field gives empty text, and int.Parse then throws.
+    /// field gives empty text, which reads as zero.
     /// </summary>
     private static int BuildTextLabelPairPinkIfNotZero(string labelname, string key, int val)
     {
@@ -198,7 +198,7 @@ public class ObjectivesState : LevelDesigner.ILevelDesignerState {
             GUI.color = new Color(1.0f, 0.0f, 1.0f, 1.0f);
         }
         string newval = GUILayout.TextField(val.ToString());
-        val = int.Parse(StringUtils.ClearNonNumericInString(newval));
+        int.TryParse(StringUtils.ClearNonNumericInString(newval), out val);
         GUI.color = colorbak;
         GUILayout.EndHorizontal();
 
