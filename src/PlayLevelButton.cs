@@ -11,9 +11,10 @@ public class PlayLevelButton : MonoBehaviour
 	void OnButtonClicked()
 	{
         ScenarioManager.SendTrigger(new ScenarioManager.ScenarioTrigger.PlayClicked());
-        // This throws if no RadioButtonIsSelected message has arrived yet, because selectedButton
+        // Nothing is forwarded if no RadioButtonIsSelected message has arrived yet, because selectedButton
         // is still null.
-        selectedButton.SendMessage("OnButtonClicked");
+        if (selectedButton != null)
+            selectedButton.SendMessage("OnButtonClicked");
 	}
 
     void RadioButtonIsSelected(System.Object obj)
