@@ -84,7 +84,9 @@ public class PriestCharacter : Character
             // The nomad animation and looping trade sound are owned by the destination, which
             // keeps the audio handle so it can stop it later.
             priest.mDestination.PlayNomadAnim(directionToFace);
-            priest.mDestination.mTraderAudio = AudioManager.PlayLoopingSFX("21_Trade_talk");
+            if (priest.mCharacterID == 0) {
+                priest.mDestination.mTraderAudio = AudioManager.PlayLoopingSFX("21_Trade_talk");
+            }
         }
     }
 
