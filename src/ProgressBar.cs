@@ -232,24 +232,27 @@ public class ProgressBar : MonoBehaviour
 		{
 			return;
 		}
-		this.mCurrentBarColor = color;
-		Vector2 position = this.mProgressBarSprite.GetPosition();
-		this.mProgressBarSprite.hidden = true;
-		this.mProgressBarSprite.FreeSprite();
+		Sprite newSprite;
 		if (color == ProgressBar.BarColor.none)
 		{
-			this.mProgressBarSprite = SpriteSet.InstanciateSprite(this.ProgressBarSpriteName);
+			newSprite = SpriteSet.InstanciateSprite(this.ProgressBarSpriteName);
 		}
 		else
 		{
-			this.mProgressBarSprite = SpriteSet.InstanciateSprite(this.ProgressBarSpriteName + "_" + color);
+			newSprite = SpriteSet.InstanciateSprite(this.ProgressBarSpriteName + "_" + color);
 		}
-		// When the variant is missing, the field is left null and the next Update will throw.
-		if (this.mProgressBarSprite == null)
+		// When the variant is missing, the current sprite and color are kept.
+		if (newSprite == null)
 		{
 			Debug.LogError("Unknown Sprite : you must have a sprite named " + this.ProgressBarSpriteName + "_" + color + ".");
 			return;
 		}
+		this.mCurrentBarColor = color;
+		Vector2 position = this.mProgressBarSprite.GetPosition();
+		this.mProgressBarSprite.hidden = true;
+		this.mProgressBarSprite.FreeSprite();
+		this.mProgressBarSprite = newSprite;
+		this.mProgressBarSprite.CurrentSpriteoid = this.mProgressBarSprite.CurrentSpriteoid.Clone();
 		this.mProgressBarSprite.clientTransform.parent = base.gameObject.transform;
 		this.mProgressBarSprite.SetDrawLayer(3);
 		this.mProgressBarSprite.SetPosition(position);
