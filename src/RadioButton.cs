@@ -259,7 +259,7 @@ public class RadioButton : MonoBehaviour
 		if (obj as RadioButton != this)
 		{
 			this.Pushed = false;
-			this.mNormalButtonSprite.hidden = false;
+			this.mNormalButtonSprite.hidden = !this.ButtonIsVisible;
 			this.mDownButtonSprite.hidden = true;
 			this.mHoldTimer.stopTime();
 			this.mHoldTimer.resetTime();
@@ -282,6 +282,8 @@ public class RadioButton : MonoBehaviour
 	{
 		this.mIsInfoMode = false;
 		this.mClickOnDisabled = false;
+		this.mHoldTimer.stopTime();
+		this.mHoldTimer.resetTime();
 	}
 
 	private void OnButtonInfo()
