@@ -56,6 +56,9 @@ public class RadioButtonGeneric : MonoBehaviour
             // happens over the button.
             if(Input.GetMouseButtonUp(0))
             {
+                mPushed = false;
+                mHoldTimer.stopTime();
+                mHoldTimer.resetTime();
                 gameObject.SendMessage("OnButtonQuit", SendMessageOptions.DontRequireReceiver);
                 if(InputIsOverButton())
                 {
