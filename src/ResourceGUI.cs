@@ -640,7 +640,7 @@ public class ResourceGUI : MonoBehaviour {
 			mJoySprite.SetPosition(551.0f, 64.0f);
 			mJoyText.transform.position = new Vector3(605.0f, -74.0f, -630);
 			
-            mObjectivesLabel.transform.position = new Vector3(1024.0f - mListBackgroundSprite.width + 33.0f + 32.0f, 64.0f, -630.0f);
+            mObjectivesLabel.transform.position = new Vector3(1024.0f - mListBackgroundSprite.width + 33.0f - 32.0f, -64.0f, -630.0f);
             mBeetleTimerSprite.SetPosition(15.0f, 393.0f);
 		}
 		else
