@@ -137,8 +137,9 @@ public class ResourcePopup : MonoBehaviour {
         // The 2048,2048 start keeps the popup far off screen until a caller positions it.
         SetPosition(new Vector2(2048f, 2048f));
 
-        // mIsVisible starts false, so ShowPopup(false) returns at once and leaves the new sprites
-        // and texts in their default visible state.
+        // mIsVisible starts false, so it is set first to make ShowPopup(false) hide the new sprites
+        // and texts.
+        mIsVisible = true;
         ShowPopup(false);
         // The popup registers for scenario events only once; calling Init a second time would
         // register it twice.
@@ -415,6 +416,7 @@ public class ResourcePopup : MonoBehaviour {
                 if (index == ResourceItem.WorkerCost || index == ResourceItem.CamelCost)
                 {
                     mResourceValue[(int)ResourceItem.ElephantCost] = mResourceValue[i];
+                    mResourceText[(int)ResourceItem.ElephantCost].text = mResourceText[i].text;
                     mResourceValue[i] = 0;
                     mIsResourceDisplayed[i] = false;
                     mIsResourceDisplayed[(int)ResourceItem.ElephantCost] = true;
@@ -423,6 +425,7 @@ public class ResourcePopup : MonoBehaviour {
                 if (index == ResourceItem.WorkerProduction || index == ResourceItem.CamelProduction)
                 {
                     mResourceValue[(int)ResourceItem.ElephantProduction] = mResourceValue[i];
+                    mResourceText[(int)ResourceItem.ElephantProduction].text = mResourceText[i].text;
                     mResourceValue[i] = 0;
                     mIsResourceDisplayed[i] = false;
                     mIsResourceDisplayed[(int)ResourceItem.ElephantProduction] = true;
@@ -434,6 +437,7 @@ public class ResourcePopup : MonoBehaviour {
                 if (index == ResourceItem.WorkerCost)
                 {
                     mResourceValue[(int)ResourceItem.CamelCost] = mResourceValue[i];
+                    mResourceText[(int)ResourceItem.CamelCost].text = mResourceText[i].text;
                     mResourceValue[i] = 0;
                     mIsResourceDisplayed[i] = false;
                     mIsResourceDisplayed[(int)ResourceItem.CamelCost] = true;
@@ -442,6 +446,7 @@ public class ResourcePopup : MonoBehaviour {
                 if (index == ResourceItem.WorkerProduction)
                 {
                     mResourceValue[(int)ResourceItem.CamelProduction] = mResourceValue[i];
+                    mResourceText[(int)ResourceItem.CamelProduction].text = mResourceText[i].text;
                     mResourceValue[i] = 0;
                     mIsResourceDisplayed[i] = false;
                     mIsResourceDisplayed[(int)ResourceItem.CamelProduction] = true;
