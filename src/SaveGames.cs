@@ -108,8 +108,11 @@ public static class SaveGames
     /// <param name="profile"></param>
     public static void DeleteProfile(int profile)
     {
-        // The profile must still be present in Profiles, because the dictionary indexer throws for
-        // a missing key.
+        // A profile that is no longer present in Profiles has nothing left to delete.
+        if (!SaveGameGlobals.Instance.Profiles.ContainsKey(profile))
+        {
+            return;
+        }
         string dir = SaveGameGlobals.Instance.Profiles[profile].ProfileName;
 
         if (Directory.Exists(PlatformConfig.GameSavePath + "/" + dir))
