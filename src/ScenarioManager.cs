@@ -288,6 +288,17 @@ public class ScenarioManager
             }
 
             public float LevelId { get; private set; }
+
+            public override bool Validate(ScenarioTrigger other)
+            {
+                if (!base.Validate(other))
+                {
+                    return false;
+                }
+
+                LevelClicked o = other as LevelClicked;
+                return LevelId == o.LevelId;
+            }
         }
     }
 
@@ -736,10 +747,12 @@ public class ScenarioManager
                 }
             }
 
+            scenarioEvents.Dequeue();
             if (endEventCallback != null)
             {
-                endEventCallback(scenarioEvents.Dequeue());
+                endEventCallback(scenarioEvent);
             }
+            newEvent = true;
 
             if (scenarioEvents.Count == 0)
             {
@@ -826,7 +839,10 @@ public class ScenarioManager
         // once per level.
         if (scenarioEvents.Count == 0)
         {
-            unlockCallback(ScenarioUnlocked.UnlockAll);
+            if (unlockCallback != null)
+            {
+                unlockCallback(ScenarioUnlocked.UnlockAll);
+            }
             ScenarioActivated = false;
             DisplayBox.CloseDialog();
             return;
