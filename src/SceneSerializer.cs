@@ -321,9 +321,10 @@ public class SceneSerializer : MonoBehaviour
                     // Check if it is in the saved data
                     if (data.Contains(info.Name))
                     {
-                        // The target type comes from the current value and not from the declared
-                        // field type, so a field that is null at load time throws here.
-                        object o = TypeConverter.ConvertType(data[info.Name], info.GetValue(obj).GetType());
+                        // The target type comes from the current value, or from the declared
+                        // field type when the field is null at load time.
+                        object current = info.GetValue(obj);
+                        object o = TypeConverter.ConvertType(data[info.Name], current != null ? current.GetType() : info.FieldType);
                         // get the field and set the return value to this object
                         info.SetValue(obj, o);
                     }
@@ -452,12 +453,8 @@ public class SceneSerializer : MonoBehaviour
 		}
 		
 		// Number of buildings that are going to be saved
-        if (actives.Count > 0)
-        {
-            // The count is only updated when there is at least one building, so an empty city
-            // keeps the previous count.
-            SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateBuildingCount = actives.Count;
-        }
+        // The count is set to the number of buildings, and to zero for an empty city.
+        SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateBuildingCount = actives.Count;
         // PrepareSerialization runs on every building before any of them is written, so derived
         // values are current when they are read.
         Serialize<Building>(actives, "Building", ref SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateBuildings);
@@ -468,12 +465,8 @@ public class SceneSerializer : MonoBehaviour
         List<Character> actives = CharacterManager.Instance().GetCharacters();
         
         // Number of characters who are going to be saved
-        if (actives.Count > 0)
-        {
-            // The count is only updated when there is at least one character, so an empty list
-            // keeps the previous count.
-            SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateCharacterCount = actives.Count;
-        }
+        // The count is set to the number of characters, and to zero for an empty list.
+        SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateCharacterCount = actives.Count;
         
        	foreach(Character character in actives)
         {
