@@ -141,8 +141,8 @@ public class Spriteoid
 
     public Spriteoid Clone()
     {
-        // UnscaledOriginalLogicalSize is not copied, so on a clone it stays (0,0) and
-        // AdjustForManager would scale it to zero.
+        // UnscaledOriginalLogicalSize is copied so AdjustForManager scales the clone from the
+        // same base.
         Spriteoid clone = new Spriteoid();
         clone.index = index;
         clone.spriteSize = spriteSize;
@@ -159,6 +159,7 @@ public class Spriteoid
         clone.MaxPauseDelay = MaxPauseDelay;
         clone.OriginalSize = OriginalSize;
         clone.OriginalLogicalSize = OriginalLogicalSize;
+        clone.UnscaledOriginalLogicalSize = UnscaledOriginalLogicalSize;
         return clone;
     }
 
