@@ -16,15 +16,21 @@ public class StartingResourcesState : LevelDesigner.ILevelDesignerState {
 	
 	public void Update( LevelDesigner ld )
 	{
-		// Convert.ToInt32 on empty text throws, so emptying a field fails here on the next frame.
-		ld.mGold = Convert.ToInt32(mResTable["Gold"]);
-        ld.mStones = Convert.ToInt32(mResTable["Stones"]);
-        ld.mJoy = Convert.ToInt32(mResTable["Joy"]);
-        ld.mBuilders = Convert.ToInt32(mResTable["Builders"]);
-        ld.mPriests = Convert.ToInt32(mResTable["Priests"]);
-        ld.mTime = Convert.ToInt32(mResTable["LevelTimeInSecond"]);
-        ld.mTimerSoundThreshold = Convert.ToInt32(mResTable["TimerSoundThreshold"]);		
+		// Text that is not a whole number (empty or with a decimal point) keeps the current value.
+		ld.mGold = ToIntOrCurrent(mResTable["Gold"], ld.mGold);
+        ld.mStones = ToIntOrCurrent(mResTable["Stones"], ld.mStones);
+        ld.mJoy = ToIntOrCurrent(mResTable["Joy"], ld.mJoy);
+        ld.mBuilders = ToIntOrCurrent(mResTable["Builders"], ld.mBuilders);
+        ld.mPriests = ToIntOrCurrent(mResTable["Priests"], ld.mPriests);
+        ld.mTime = ToIntOrCurrent(mResTable["LevelTimeInSecond"], ld.mTime);
+        ld.mTimerSoundThreshold = ToIntOrCurrent(mResTable["TimerSoundThreshold"], ld.mTimerSoundThreshold);		
 	}
+
+    private static int ToIntOrCurrent(object text, int current)
+    {
+        int result;
+        return int.TryParse(text as string, out result) ? result : current;
+    }
 
     public void DrawGUI(LevelDesigner ld)
     {
