@@ -30,6 +30,8 @@ public class TempleExpensePayload:ExpensePayload {
 				BuildingManager.Instance().GetBuildingByID(int.Parse(lParts[5])),
 				int.Parse(lParts[1]),
 				int.Parse(lParts[2]));
+		if(lRetVal.temple != null)
+			lRetVal.temple.AddGoldToTemple(lRetVal.Gold);
 		lRetVal.SetReserved((bool)TypeConverter.ConvertType(lParts[3], typeof(bool)));
 		lRetVal.IsDelivered = (bool)TypeConverter.ConvertType(lParts[4], typeof(bool));
 		return lRetVal;
