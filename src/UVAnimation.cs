@@ -56,9 +56,9 @@ public class UVAnimation
 		
 	public bool GetNextFrame(out Spriteoid spriteoid)
 	{		
-		// Returns false once a step would leave the frame range. With loopReverse, a forward run
+		// Returns false once every frame in the range has been returned. With loopReverse, a forward run
 		// turns around once instead of ending.
-		if((curFrame + stepDir > frames.Count) || (curFrame + stepDir < 0))
+		if((curFrame >= frames.Count) || (curFrame < 0))
 		{			
 			if(stepDir > 0 && loopReverse)
 			{
@@ -68,7 +68,7 @@ public class UVAnimation
 			}
 			else
 			{
-				spriteoid = frames[frames.Count - 1];
+				spriteoid = frames[stepDir > 0 ? frames.Count - 1 : 0];
 				return false;
 			}
 		}
