@@ -50,6 +50,7 @@ public class WorkerCharacter : Character {
                 mAnimationArr["SpitBottomRight"] = spruceSprite;
 
                 spruceSprite = SpriteSet.InstanciateAnimatedSprite("camel2");
+                spruceSprite.hidden = true;
                 mAnimationArr["SpitTopRight"] = spruceSprite;
                 mAnimationArr["SpitTopLeft"] = spruceSprite;
                 mAnimationArr["SpitBottomLeft"] = spruceSprite;
