@@ -234,7 +234,7 @@ public class CinematicLoader : MonoBehaviour
                 {
                     AnimationEvent newEvent = new AnimationEvent();
                     newEvent.functionName = "FadeIn";
-                    newEvent.floatParameter = float.Parse(content.Split('=')[1]);
+                    newEvent.floatParameter = float.Parse(content.Split('=')[1], System.Globalization.CultureInfo.InvariantCulture);
                     newEvent.time = startTime;
                     cinematic.GetComponent<Animation>().clip.AddEvent(newEvent);
                 }
@@ -242,7 +242,7 @@ public class CinematicLoader : MonoBehaviour
                 {
                     AnimationEvent newEvent = new AnimationEvent();
                     newEvent.functionName = "FadeOut";
-                    newEvent.floatParameter = float.Parse(content.Split('=')[1]);
+                    newEvent.floatParameter = float.Parse(content.Split('=')[1], System.Globalization.CultureInfo.InvariantCulture);
                     newEvent.time = startTime;
                     cinematic.GetComponent<Animation>().clip.AddEvent(newEvent);
                 }

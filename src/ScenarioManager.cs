@@ -1189,7 +1189,7 @@ public class ScenarioManager
                 return new ScenarioTrigger.ObstacleRemoved(param);
             case "wait":
                 if (param.Length == 0) { param = tokens[curToken++].ToLower(); }
-                return new ScenarioTrigger.Wait(float.Parse(param));
+                return new ScenarioTrigger.Wait(float.Parse(param, System.Globalization.CultureInfo.InvariantCulture));
             case "level":
                 if (param.Length == 0) { param = tokens[curToken++].ToLower(); }
                 return new ScenarioTrigger.LevelClicked(int.Parse(param));
