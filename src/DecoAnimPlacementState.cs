@@ -476,8 +476,7 @@ public class DecoAnimPlacementState : LevelDesigner.ILevelDesignerState
 
     /// <summary>
     /// Runs every frame while something is selected, copying the form back into the element;
-    /// int.Parse and float.Parse throw on an empty field, so clearing a text box raises an
-    /// exception each frame until it is filled again.
+    /// a text box that holds no number, such as one just cleared, reads as zero.
     /// </summary>
     private void UpdateSelectedDecorUI()
     {
@@ -487,26 +486,35 @@ public class DecoAnimPlacementState : LevelDesigner.ILevelDesignerState
         // dest of the decoration
         
         // it's an animated decoration
-        mSelectedAnim.GetAnimInfo().destination.x = int.Parse( mSelectedDestX );
-        mSelectedAnim.GetAnimInfo().destination.y = int.Parse( mSelectedDestY );
+        mSelectedAnim.GetAnimInfo().destination.x = ParseOrZero( mSelectedDestX );
+        mSelectedAnim.GetAnimInfo().destination.y = ParseOrZero( mSelectedDestY );
 
         // Sound
         mSelectedAnim.GetAnimInfo().actionSoundName = mSelectedActionSound;
         mSelectedAnim.GetAnimInfo().loopSoundName = mSelectedLoopSound;
         mSelectedAnim.GetAnimInfo().randomSoundName       = mSelectedRandomSound;
-        mSelectedAnim.GetAnimInfo().randomSoundMinFrequency       = int.Parse(mSelectedRandomSoundMinFreq);
-        mSelectedAnim.GetAnimInfo().randomSoundMaxFrequency       = int.Parse(mSelectedRandomSoundMaxFreq);
+        mSelectedAnim.GetAnimInfo().randomSoundMinFrequency       = ParseOrZero(mSelectedRandomSoundMinFreq);
+        mSelectedAnim.GetAnimInfo().randomSoundMaxFrequency       = ParseOrZero(mSelectedRandomSoundMaxFreq);
 
         // animation
-        mSelectedAnim.GetAnimInfo().maxFrequency = int.Parse( mSelectedMaxFrequency );
-        mSelectedAnim.GetAnimInfo().minFrequency = int.Parse( mSelectedMinFrequency );
+        mSelectedAnim.GetAnimInfo().maxFrequency = ParseOrZero( mSelectedMaxFrequency );
+        mSelectedAnim.GetAnimInfo().minFrequency = ParseOrZero( mSelectedMinFrequency );
 
         // Any positive number means loop; zero means no loop.
-        int tempLoop = int.Parse(mSelectedLoop);
+        int tempLoop = ParseOrZero(mSelectedLoop);
         mSelectedAnim.GetAnimInfo().loop = tempLoop > 0 ? true : false;
         
-        mSelectedAnim.GetAnimInfo().layer = int.Parse(mSelectedLayer);
-        mSelectedAnim.GetAnimInfo().speedVariation = float.Parse( mSelectedSpeed ,System.Globalization.CultureInfo.InvariantCulture);
+        mSelectedAnim.GetAnimInfo().layer = ParseOrZero(mSelectedLayer);
+        float speed;
+        float.TryParse( mSelectedSpeed, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out speed );
+        mSelectedAnim.GetAnimInfo().speedVariation = speed;
+    }
+
+    private static int ParseOrZero( string text )
+    {
+        int value;
+        int.TryParse( text, out value );
+        return value;
     }
 
     private bool isSelectionChanged()
