@@ -94,7 +94,7 @@ public enum BuildingTypeID
     Nomad_Level1 = 3001,
     Nomad_Level99 = 3099,
 
-    // Thief hideouts send thieves (Building.7.cs dispatches from 4001-4050).
+    // Thief hideouts send thieves (Building.WaitingAndTradeStates.cs dispatches from 4001-4050).
     Thief_Hideout1_Level1 = 4001,
     Thief_Hideout1_Level20 = 4020,
     Thief_Hideout2_Level1 = 4021,
