@@ -1,21 +1,15 @@
 using UnityEngine;
 
-// Token: 0x020000B5 RID: 181
 public class PauseMenuGUI : MonoBehaviour
 {
-	// Token: 0x04000398 RID: 920
 	private Button[] mPauseButtonArray;
 
-	// Token: 0x04000399 RID: 921
 	private string[] mPauseButtonActionArray;
 
-	// Token: 0x0400039A RID: 922
 	private string[] mPauseButtonTextArray;
 
-	// Token: 0x0400039B RID: 923
 	private Sprite mBackgroundSprite;
 
-	// Token: 0x0600054E RID: 1358 RVA: 0x00021098 File Offset: 0x0001F298
 	private void Start()
 	{
 		this.mPauseButtonArray = new Button[4];
@@ -36,7 +30,6 @@ public class PauseMenuGUI : MonoBehaviour
 		this.CreateBackgroundFilter();
 	}
 
-	// Token: 0x0600054F RID: 1359 RVA: 0x00021178 File Offset: 0x0001F378
 	private void CreateBackgroundFilter()
 	{
 		this.mBackgroundSprite = SpriteSet.InstanciateSprite("PauseMenuBackground");
@@ -49,7 +42,6 @@ public class PauseMenuGUI : MonoBehaviour
 		this.mBackgroundSprite.SetColor(new Color(1f, 1f, 1f, 0.36078432f));
 	}
 
-	// Token: 0x06000550 RID: 1360 RVA: 0x00021208 File Offset: 0x0001F408
 	private void InitPauseButtonTextArray()
 	{
 		this.mPauseButtonTextArray = new string[4];
@@ -61,7 +53,6 @@ public class PauseMenuGUI : MonoBehaviour
 		this.mPauseButtonTextArray[2] = "WORLD_MAP";
 	}
 
-	// Token: 0x06000551 RID: 1361 RVA: 0x00021258 File Offset: 0x0001F458
 	private static Button.TextLabel CreateTextLabelForButton()
 	{
 		return new Button.TextLabel
@@ -77,7 +68,6 @@ public class PauseMenuGUI : MonoBehaviour
 		};
 	}
 
-	// Token: 0x06000552 RID: 1362 RVA: 0x000212BC File Offset: 0x0001F4BC
 	private void InitPauseButtonActionArray()
 	{
 		this.mPauseButtonActionArray = new string[4];
@@ -89,7 +79,6 @@ public class PauseMenuGUI : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06000553 RID: 1363 RVA: 0x0002130C File Offset: 0x0001F50C
 	private static Vector2 GetButtonPosition(int i)
 	{
 		Vector2 result = Vector2.zero;
@@ -113,7 +102,6 @@ public class PauseMenuGUI : MonoBehaviour
 		return result;
 	}
 
-	// Token: 0x06000554 RID: 1364 RVA: 0x000213A0 File Offset: 0x0001F5A0
 	public void FreeButton()
 	{
 		this.mBackgroundSprite.FreeSprite();
