@@ -97,47 +97,47 @@ public class MenuManager : MonoBehaviour
             // Every corrupted save found here is saved again before the message is built. This
             // means IsSaveCorrupted should read false on the next menu start, assuming Save clears
             // the flag.
-            bool flag = false;
-            List<string> list = new List<string>();
+            bool globalsCorrupted = false;
+            List<string> corruptedProfiles = new List<string>();
             if (SaveGameGlobals.Instance.IsCorrupted)
             {
-                flag = true;
+                globalsCorrupted = true;
                 SaveGameGlobals.Instance.Save();
             }
-            foreach (SaveGameProfile current in SaveGameGlobals.Instance.Profiles.Values)
+            foreach (SaveGameProfile profile in SaveGameGlobals.Instance.Profiles.Values)
             {
-                bool flag2 = false;
-                if (current.IsCorrupted)
+                bool profileCorrupted = false;
+                if (profile.IsCorrupted)
                 {
-                    flag2 = true;
-                    current.Save();
+                    profileCorrupted = true;
+                    profile.Save();
                 }
-                foreach (SaveGameProfileEpisode current2 in current.Episodes.Values)
+                foreach (SaveGameProfileEpisode episode in profile.Episodes.Values)
                 {
-                    if (current2.IsCorrupted)
+                    if (episode.IsCorrupted)
                     {
-                        flag2 = true;
-                        current2.Save();
+                        profileCorrupted = true;
+                        episode.Save();
                     }
                 }
-                if (flag2)
+                if (profileCorrupted)
                 {
-                    list.Add(current.ProfileName);
+                    corruptedProfiles.Add(profile.ProfileName);
                 }
             }
             // The message key is built from parts: "SAVE_ERROR" with "_GLOBAL" and/or "_PROFILE"
             // appended. With both, the key is "SAVE_ERROR_GLOBAL_PROFILE". The localization table
             // must hold all four combinations.
-            string text = "SAVE_ERROR";
-            if (flag)
+            string messageKey = "SAVE_ERROR";
+            if (globalsCorrupted)
             {
-                text += "_GLOBAL";
+                messageKey += "_GLOBAL";
             }
-            if (list.Count > 0)
+            if (corruptedProfiles.Count > 0)
             {
-                text += "_PROFILE";
+                messageKey += "_PROFILE";
             }
-            this.messageObject = this.CreateMessage(this.messagePosition, text, list);
+            this.messageObject = this.CreateMessage(this.messagePosition, messageKey, corruptedProfiles);
             this.yesButton = mm.CreateButton(this.mm.ButtonPositions[4], "OK", new Button.ButtonEmptyDelegate(OnYesClicked));
         }
 

@@ -41,8 +41,8 @@ public class PauseManager
 		{
 			return;
 		}
-		AudioPause[] array = UnityEngine.Object.FindObjectsOfType(typeof(AudioPause)) as AudioPause[];
-		foreach (AudioPause audioPause in array)
+		AudioPause[] audioPauses = UnityEngine.Object.FindObjectsOfType(typeof(AudioPause)) as AudioPause[];
+		foreach (AudioPause audioPause in audioPauses)
 		{
 			audioPause.OnMenuPause(true);
 		}
@@ -56,8 +56,8 @@ public class PauseManager
 			this.mPauseGUIGameObject = (UnityEngine.Object.Instantiate(AssetLoader.Load<GameObject>("Prefabs/PauseMenuGUI")) as GameObject);
 			// This name is what IsPauseMenuContains matches, so the two strings must stay equal.
 			this.mPauseGUIGameObject.name = "PauseManager";
-			UnityEngine.Object[] array3 = UnityEngine.Object.FindObjectsOfType(typeof(TutorialAnimation));
-			foreach (UnityEngine.Object obj in array3)
+			UnityEngine.Object[] tutorialAnimations = UnityEngine.Object.FindObjectsOfType(typeof(TutorialAnimation));
+			foreach (UnityEngine.Object obj in tutorialAnimations)
 			{
 				(obj as TutorialAnimation).DoPause(true);
 			}
@@ -76,14 +76,14 @@ public class PauseManager
 			// object is destroyed, so they do not stay behind.
 			this.mPauseGUIGameObject.GetComponent<PauseMenuGUI>().FreeButton();
 			UnityEngine.Object.Destroy(this.mPauseGUIGameObject);
-			UnityEngine.Object[] array = UnityEngine.Object.FindObjectsOfType(typeof(TutorialAnimation));
-			foreach (UnityEngine.Object obj in array)
+			UnityEngine.Object[] tutorialAnimations = UnityEngine.Object.FindObjectsOfType(typeof(TutorialAnimation));
+			foreach (UnityEngine.Object obj in tutorialAnimations)
 			{
 				(obj as TutorialAnimation).DoPause(false);
 			}
 		}
-		AudioPause[] array3 = UnityEngine.Object.FindObjectsOfType(typeof(AudioPause)) as AudioPause[];
-		foreach (AudioPause audioPause in array3)
+		AudioPause[] audioPauses = UnityEngine.Object.FindObjectsOfType(typeof(AudioPause)) as AudioPause[];
+		foreach (AudioPause audioPause in audioPauses)
 		{
 			audioPause.OnMenuPause(false);
 		}
