@@ -84,9 +84,9 @@ public class PauseMenuGUI : MonoBehaviour
 		Vector2 result = Vector2.zero;
 		Vector2 vec = Vector2.zero;
 		result = new Vector2(512f, 384f);
-		int num = 4;
+		int buttonCount = 4;
 		// Four is even, so the 22 offset always applies and the odd branch never runs.
-		if (num % 2 == 1)
+		if (buttonCount % 2 == 1)
 		{
 			vec = new Vector2(0f, -28f);
 		}
@@ -96,9 +96,9 @@ public class PauseMenuGUI : MonoBehaviour
 		}
 		// With four buttons, i from 0 to 3 gives offsets -2 to 1, and slots go 100 apart around
 		// the centre.
-		int num2 = -(2 - i);
+		int slotOffset = -(2 - i);
 		// For i = 0 the button sits at (387, 206), and for i = 3 at (387, 506).
-		result += new Vector2(-125f + vec.x, (float)(100 * num2) + vec.y);
+		result += new Vector2(-125f + vec.x, 100 * slotOffset + vec.y);
 		return result;
 	}
 

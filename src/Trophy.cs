@@ -40,22 +40,22 @@ public class Trophy : MonoBehaviour {
 		
 		AudioManager.PlaySFX("03_GUI_button_click");
 		
-		GameObject gObj01 = GameObject.Find("BottomTextTitle");
-		StringSizePair str01 = LocalizationManager.GetInstance().GetLocalizedText("Title_"+achievement.ToString());
-		gObj01.GetComponent<TextLabel>().characterSize = str01.fontSize;
-		gObj01.GetComponent<TextLabel>().Text = str01.str;
+		GameObject titleObject = GameObject.Find("BottomTextTitle");
+		StringSizePair title = LocalizationManager.GetInstance().GetLocalizedText("Title_"+achievement.ToString());
+		titleObject.GetComponent<TextLabel>().characterSize = title.fontSize;
+		titleObject.GetComponent<TextLabel>().Text = title.str;
 		
 		TextLabel bText = GameObject.Find("BottomText").GetComponent<TextLabel>();
 		int[] progress = AchievementManager.AchievementProgress(achievement);
 		if(IsUnlocked){
-			StringSizePair str02 = LocalizationManager.GetInstance().GetLocalizedText("UnlockedBody_"+achievement.ToString());
-			bText.characterSize = str02.fontSize;
+			StringSizePair unlockedBody = LocalizationManager.GetInstance().GetLocalizedText("UnlockedBody_"+achievement.ToString());
+			bText.characterSize = unlockedBody.fontSize;
 			// Localized text is expected to use {0} for current progress and {1} for the target.
-			bText.Text = string.Format(str02.str, progress[0], progress[1]);
+			bText.Text = string.Format(unlockedBody.str, progress[0], progress[1]);
 		}else{
-			StringSizePair str03 = LocalizationManager.GetInstance().GetLocalizedText("LockedBody_"+achievement.ToString());
-			bText.characterSize = str03.fontSize;
-			bText.Text = string.Format(str03.str, progress[0], progress[1]);
+			StringSizePair lockedBody = LocalizationManager.GetInstance().GetLocalizedText("LockedBody_"+achievement.ToString());
+			bText.characterSize = lockedBody.fontSize;
+			bText.Text = string.Format(lockedBody.str, progress[0], progress[1]);
 		}
 		
 		gameObject.renderer.sharedMaterial = AssetLoader.Load<Material>(matName);

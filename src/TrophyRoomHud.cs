@@ -32,13 +32,13 @@ public class TrophyRoomHud : MonoBehaviour
     [System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1822:MarkMembersAsStatic")]
     private void FaceboookHudInit()
     {
-        GameObject gameObject = GameObject.Find("PostOnFacebookiPhone");
-        GameObject gameObject2 = GameObject.Find("PostOnFacebookiPad");
+        GameObject iPhoneShareButton = GameObject.Find("PostOnFacebookiPhone");
+        GameObject iPadShareButton = GameObject.Find("PostOnFacebookiPad");
         // Both share button objects are released and destroyed, so the trophy room HUD never shows
         // these buttons.
-        gameObject.GetComponent<Button>().FreeButton();
-        gameObject2.GetComponent<Button>().FreeButton();
-        Object.Destroy(gameObject);
-        Object.Destroy(gameObject2);
+        iPhoneShareButton.GetComponent<Button>().FreeButton();
+        iPadShareButton.GetComponent<Button>().FreeButton();
+        Object.Destroy(iPhoneShareButton);
+        Object.Destroy(iPadShareButton);
     }
 }
