@@ -397,8 +397,8 @@ public class LoadingScreen : MonoBehaviour
         Destroy(GameObject.Find("ProgressTracker"));
         Destroy(GameObject.Find("Loading-AutoAdjustingCamera"));
         yield return new WaitForSeconds(0);
-        ParamsObject mGoToPatient = LoadLevelHelper.GetOrCreateParamObject();
-        ScenarioManager.OnLevelWasLoaded(mGoToPatient.mLevelToLoad);
+        ParamsObject levelParams = LoadLevelHelper.GetOrCreateParamObject();
+        ScenarioManager.OnLevelWasLoaded(levelParams.mLevelToLoad);
         ScenarioManager.ActivateScenario();
         EtceteraBinding.hideActivityView();
         Destroy(gameObject);
@@ -409,8 +409,8 @@ public class LoadingScreen : MonoBehaviour
         yield return new WaitForSeconds(0);
         if (mIsLevelLoader)
         {
-            ParamsObject mGoToPatient = LoadLevelHelper.GetOrCreateParamObject();
-            ScenarioManager.OnLevelWasLoaded(mGoToPatient.mLevelToLoad);
+            ParamsObject levelParams = LoadLevelHelper.GetOrCreateParamObject();
+            ScenarioManager.OnLevelWasLoaded(levelParams.mLevelToLoad);
             ScenarioManager.ActivateScenario();
         }
         EtceteraBinding.hideActivityView();
@@ -460,8 +460,8 @@ public class LoadingScreen : MonoBehaviour
 
         Application.LoadLevelAdditive(mNextLevel);
 
-        ParamsObject mGoToPatient = LoadLevelHelper.GetOrCreateParamObject();
-        ScenarioManager.OnLevelWasLoaded(mGoToPatient.mLevelToLoad);
+        ParamsObject levelParams = LoadLevelHelper.GetOrCreateParamObject();
+        ScenarioManager.OnLevelWasLoaded(levelParams.mLevelToLoad);
         ScenarioManager.ActivateScenario();
         Debug.Log("LoadingFinished");
         StartCoroutine(OnLevelWasLoadedLaterSync());
