@@ -1053,7 +1053,7 @@ public partial class Building : MonoBehaviour
 	        	if ( mSmoke != null)
 	        	{
         			mSmoke.PlayAnim("outro", false);
-					mSmoke.SetAnimCompleteDelegate(OutroFInished);
+					mSmoke.SetAnimCompleteDelegate(OutroFinished);
 	            }
 	            mConstructingSprite = null;
 	        	

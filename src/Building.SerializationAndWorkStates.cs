@@ -428,7 +428,7 @@ public partial class Building : MonoBehaviour
                     if (sender.mSmoke != null)
                     {
                         sender.mSmoke.PlayAnim("outro", /* looping = */ false);
-                        sender.mSmoke.SetAnimCompleteDelegate( sender.OutroFInished );
+                        sender.mSmoke.SetAnimCompleteDelegate( sender.OutroFinished );
                     }
 
                     // The constructing sprite becomes the current sprite and the field is set to

@@ -215,7 +215,7 @@ public partial class Building : MonoBehaviour
 	}
 
 	// What do we do when the outro effect is finished.
-	public void OutroFInished()
+	public void OutroFinished()
 	{
 		// Stop the smoke.
 		if(mSmoke!=null)

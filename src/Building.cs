@@ -153,7 +153,7 @@ public partial class Building : MonoBehaviour
     [SimpleAttribute]
     private int mRandomAnimTime;
 
-    #region Ecaters
+    #region Eaters
 
     [SimpleAttribute]
     public bool mIsInEaterTransition = false;
