@@ -225,28 +225,28 @@ public class MenuManager : MonoBehaviour
         {
             this.mm = mm;
             mm.SetTitle("TITLE_MENU_LANGUAGES");
-            int num = 0;
+            int buttonSlot = 0;
             // Each supported language takes the next free slot in turn, so the buttons stay packed
             // together with no gaps.
             if (ConfigSwitcher.Locale.IsLanguageSupported(ConfigSwitcher.Locale.Language.English))
             {
-                enButton = mm.CreateButton(this.mm.ButtonPositions[num++], new StringSizePair("English", 28), new Button.ButtonEmptyDelegate(OnEnClicked));
+                enButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], new StringSizePair("English", 28), new Button.ButtonEmptyDelegate(OnEnClicked));
             }
             if (ConfigSwitcher.Locale.IsLanguageSupported(ConfigSwitcher.Locale.Language.French))
             {
-                frButton = mm.CreateButton(this.mm.ButtonPositions[num++], new StringSizePair("Français", 28), new Button.ButtonEmptyDelegate(OnFrClicked));
+                frButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], new StringSizePair("Français", 28), new Button.ButtonEmptyDelegate(OnFrClicked));
             }
             if (ConfigSwitcher.Locale.IsLanguageSupported(ConfigSwitcher.Locale.Language.Spanish))
             {
-                spButton = mm.CreateButton(this.mm.ButtonPositions[num++], new StringSizePair("Español", 28), new Button.ButtonEmptyDelegate(OnSpClicked));
+                spButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], new StringSizePair("Español", 28), new Button.ButtonEmptyDelegate(OnSpClicked));
             }
             if (ConfigSwitcher.Locale.IsLanguageSupported(ConfigSwitcher.Locale.Language.German))
             {
-                deButton = mm.CreateButton(this.mm.ButtonPositions[num++], new StringSizePair("Deutsch", 28), new Button.ButtonEmptyDelegate(OnDeClicked));
+                deButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], new StringSizePair("Deutsch", 28), new Button.ButtonEmptyDelegate(OnDeClicked));
             }
             if (ConfigSwitcher.Locale.IsLanguageSupported(ConfigSwitcher.Locale.Language.Italian))
             {
-                itButton = mm.CreateButton(this.mm.ButtonPositions[num++], new StringSizePair("Italiano", 28), new Button.ButtonEmptyDelegate(OnItClicked));
+                itButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], new StringSizePair("Italiano", 28), new Button.ButtonEmptyDelegate(OnItClicked));
             }
             backButton = mm.CreateBackButton(new Button.ButtonEmptyDelegate(OnBackClicked));
         }
@@ -300,11 +300,11 @@ public class MenuManager : MonoBehaviour
         {
             // Selecting an empty slot makes it current and goes straight to naming it. Selecting
             // an existing slot refreshes the label at the bottom and returns to the main menu.
-            int num = this.profileOfSelectButton[button];
-            SaveGames.SetCurrentProfile(num);
-            if (!SaveGameGlobals.Instance.Profiles.ContainsKey(num))
+            int profile = this.profileOfSelectButton[button];
+            SaveGames.SetCurrentProfile(profile);
+            if (!SaveGameGlobals.Instance.Profiles.ContainsKey(profile))
             {
-                mm.ChangeState(new EnterName(num));
+                mm.ChangeState(new EnterName(profile));
                 return;
             }
             mm.UpdateProfileLabel();
@@ -1157,12 +1157,12 @@ public class MenuManager : MonoBehaviour
             mm.SetTitle("TITLE_MENU_SETTINGS");
             // The settings buttons start at slot 3, below the volume controls drawn higher up.
             // When language cannot be changed, the fullscreen button moves up into slot 3.
-            int num = 3;
+            int buttonSlot = 3;
             if (ConfigSwitcher.Locale.CanChangeLanguage)
             {
-                languageButton = mm.CreateButton(this.mm.ButtonPositions[num++], "LANGUAGES", new Button.ButtonEmptyDelegate(OnLanguageClicked));
+                languageButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "LANGUAGES", new Button.ButtonEmptyDelegate(OnLanguageClicked));
             }
-            fullscreenButton = mm.CreateButton(this.mm.ButtonPositions[num++], "SetFullScreen", new Button.ButtonEmptyDelegate(OnFullscreenClicked));
+            fullscreenButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "SetFullScreen", new Button.ButtonEmptyDelegate(OnFullscreenClicked));
             fullscreenButton.GetComponent<Button>().textLabel.textFromLocal = true;
             if (Screen.fullScreen)
             {
@@ -1586,8 +1586,8 @@ public class MenuManager : MonoBehaviour
             CreatePriceLabel();
             CreateDescriptionLabel();
             mm.SetTitle(dlc.Title);
-            int num = 0;
-            playButton = mm.CreateButton(this.mm.ButtonPositions[num++], "PLAY", new Button.ButtonEmptyDelegate(OnPlayClicked));
+            int buttonSlot = 0;
+            playButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "PLAY", new Button.ButtonEmptyDelegate(OnPlayClicked));
             backButton = mm.CreateBackButton(new Button.ButtonEmptyDelegate(OnBackClicked));
             // Update is called once by hand so the price label is filled in before the first
             // frame.
@@ -1745,13 +1745,13 @@ public class MenuManager : MonoBehaviour
         {
             // Slot 0 is taken by the Play button, so DLC entries start at slot 1. With five slots,
             // more than four DLC entries would index past ButtonPositions.
-            int num = 1;
+            int buttonSlot = 1;
             using (Dictionary<string, DLCContent>.Enumerator enumerator = DLCConfig.DLCHash.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                     KeyValuePair<string, DLCContent> current = enumerator.Current;
-                    Button component = mm.CreateButton(this.mm.ButtonPositions[num++], current.Key, new Button.ButtonEmptyDelegate(OnEpisodeClicked)).GetComponent<Button>();
+                    Button component = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], current.Key, new Button.ButtonEmptyDelegate(OnEpisodeClicked)).GetComponent<Button>();
                     purchaseButtons.Add(component);
                     this.buttonConfigMap.Add(component, current.Value);
                 }
@@ -1762,8 +1762,8 @@ public class MenuManager : MonoBehaviour
         {
             this.mm = mm;
             mm.SetTitle("TITLE_MENU_EPISODES");
-            int num = 0;
-            playButton = mm.CreateButton(this.mm.ButtonPositions[num++], "PLAY", new Button.ButtonEmptyDelegate(OnPlayClicked));
+            int buttonSlot = 0;
+            playButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "PLAY", new Button.ButtonEmptyDelegate(OnPlayClicked));
             backButton = mm.CreateBackButton(new Button.ButtonEmptyDelegate(OnBackClicked));
             CreateButtons();
         }
@@ -1828,9 +1828,9 @@ public class MenuManager : MonoBehaviour
         {
             this.mm = mm;
             mm.SetTitle("TITLE_MENU_EXTRAS");
-            int num = 0;
-            creditsButton = mm.CreateButton(this.mm.ButtonPositions[num++], "CREDITS", new Button.ButtonEmptyDelegate(OnCreditsClicked));
-            myCityButton = mm.CreateButton(this.mm.ButtonPositions[num++], "WORLD_MAP_MY_CITY", new Button.ButtonEmptyDelegate(OnMyCityClicked));
+            int buttonSlot = 0;
+            creditsButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "CREDITS", new Button.ButtonEmptyDelegate(OnCreditsClicked));
+            myCityButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "WORLD_MAP_MY_CITY", new Button.ButtonEmptyDelegate(OnMyCityClicked));
             if (AppVersionFlag.IsLite)
             {
                 myCityButton.GetComponent<Button>().SetEnabled(false);
@@ -1927,12 +1927,12 @@ public class MenuManager : MonoBehaviour
         {
             this.mm = mm;
             mm.SetTitle("TITLE_MENU_MAIN");
-            int num = 0;
-            playButton = mm.CreateButton(this.mm.ButtonPositions[num++], "PLAY", new Button.ButtonEmptyDelegate(OnPlayClicked));
-            profileButton = mm.CreateButton(this.mm.ButtonPositions[num++], "CHANGE_PROFILE", new Button.ButtonEmptyDelegate(OnProfileClicked));
-            settingsButton = mm.CreateButton(this.mm.ButtonPositions[num++], "SETTINGS", new Button.ButtonEmptyDelegate(OnSettingsClicked));
-            extraButton = mm.CreateButton(this.mm.ButtonPositions[num++], "EXTRAS", new Button.ButtonEmptyDelegate(OnExtraClicked));
-            quitButton = mm.CreateButton(this.mm.ButtonPositions[num++], "QUIT", new Button.ButtonEmptyDelegate(OnQuitClicked));
+            int buttonSlot = 0;
+            playButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "PLAY", new Button.ButtonEmptyDelegate(OnPlayClicked));
+            profileButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "CHANGE_PROFILE", new Button.ButtonEmptyDelegate(OnProfileClicked));
+            settingsButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "SETTINGS", new Button.ButtonEmptyDelegate(OnSettingsClicked));
+            extraButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "EXTRAS", new Button.ButtonEmptyDelegate(OnExtraClicked));
+            quitButton = mm.CreateButton(this.mm.ButtonPositions[buttonSlot++], "QUIT", new Button.ButtonEmptyDelegate(OnQuitClicked));
         }
 
         public void Update(MenuManager mm)
@@ -2161,25 +2161,24 @@ public class MenuManager : MonoBehaviour
     private void CreateProfileLabel()
     {
         StringSizePair localizedText = LocalizationManager.GetInstance().GetLocalizedText("CURRENT_PROFILE_ON_WAX");
-        float num = ProgressManager.GetProfileProgressPercent(SaveGameGlobals.Instance.CurrentProfile);
+        float progressPercent = ProgressManager.GetProfileProgressPercent(SaveGameGlobals.Instance.CurrentProfile);
         // Progress between 99 and 100 is held at 99, so rounding never shows 100% until the
         // progress is truly complete.
-        if (num < 100f && num > 99f)
+        if (progressPercent < 100f && progressPercent > 99f)
         {
-            num = 99f;
+            progressPercent = 99f;
         }
         string text;
         if (SaveGameGlobals.Instance.CurrentProfile != null)
         {
-            text = string.Format(localizedText.str, SaveGameGlobals.Instance.CurrentProfile.ProfileName, Mathf.RoundToInt(num));
+            text = string.Format(localizedText.str, SaveGameGlobals.Instance.CurrentProfile.ProfileName, Mathf.RoundToInt(progressPercent));
         }
         else
         {
-            text = string.Format(localizedText.str, string.Empty, Mathf.RoundToInt(num));
+            text = string.Format(localizedText.str, string.Empty, Mathf.RoundToInt(progressPercent));
         }
-        float num2 = 0f;
         mProfileDisplay = new GameObject("ProfileLabel");
-        mProfileDisplay.transform.position = new Vector3(332f, -660f + num2, 0f);
+        mProfileDisplay.transform.position = new Vector3(332f, -660f, 0f);
         TextLabel textLabel = mProfileDisplay.AddComponent<TextLabel>();
         textLabel.text = text;
         textLabel.characterSize = localizedText.fontSize;
