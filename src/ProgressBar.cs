@@ -64,10 +64,10 @@ public class ProgressBar : MonoBehaviour
 	{
 		if (this.mIsVisible)
 		{
-			float num = this.mProgressBarUpdater();
+			float progress = this.mProgressBarUpdater();
 			// After -1 the bar is hidden and stays hidden until SetVisible(true), since the
 			// delegate is no longer polled.
-			if (num == -1f)
+			if (progress == -1f)
 			{
 				this.SetVisible(false);
 			}
@@ -81,7 +81,7 @@ public class ProgressBar : MonoBehaviour
 			{
 				// Empty mode draws the complement, e.g. a value of 0.25 shows a bar three quarters
 				// full.
-				num = 1f - num;
+				progress = 1f - progress;
 			}
 			Vector2 originalSize = this.mProgressBarSprite.CurrentSpriteoid.OriginalSize;
 			Vector2 originalLogicalSize = this.mProgressBarSprite.CurrentSpriteoid.OriginalLogicalSize;
@@ -90,17 +90,17 @@ public class ProgressBar : MonoBehaviour
 				// Both the UV rectangle and the logical size are scaled, so the texture is cropped
 				// rather than squashed. For example, 0.5 of a 200-wide sprite shows the left 100
 				// units.
-				this.mProgressBarSprite.uvDimensions = new Vector2(num * originalSize.x, originalSize.y);
-				this.mProgressBarSprite.SetSizeXY(num * originalLogicalSize.x, originalLogicalSize.y);
+				this.mProgressBarSprite.uvDimensions = new Vector2(progress * originalSize.x, originalSize.y);
+				this.mProgressBarSprite.SetSizeXY(progress * originalLogicalSize.x, originalLogicalSize.y);
 				this.mProgressBarSprite.SetLocalPosition(this.BarOffsetPosition, false);
 			}
 			else
 			{
-				this.mProgressBarSprite.uvDimensions = new Vector2(originalSize.x, num * originalSize.y);
-				this.mProgressBarSprite.SetSizeXY(originalLogicalSize.x, num * originalLogicalSize.y);
+				this.mProgressBarSprite.uvDimensions = new Vector2(originalSize.x, progress * originalSize.y);
+				this.mProgressBarSprite.SetSizeXY(originalLogicalSize.x, progress * originalLogicalSize.y);
 				// A vertical bar shrinks from the top, so it is pushed down by the unfilled
 				// height. For example, height 100 at 0.3 moves it down by 70 units.
-				this.mProgressBarSprite.SetLocalPosition(this.BarOffsetPosition + new Vector2(0f, originalLogicalSize.y - originalLogicalSize.y * num), false);
+				this.mProgressBarSprite.SetLocalPosition(this.BarOffsetPosition + new Vector2(0f, originalLogicalSize.y - originalLogicalSize.y * progress), false);
 			}
 			this.mProgressBarSprite.SetZ(-620f);
 		}

@@ -40,21 +40,21 @@ public class SplitProgressBar : MonoBehaviour
     {
         if (mIsVisible)
         {
-            int num = this.mSplitProgressBarUpdater();
+            int progressCount = this.mSplitProgressBarUpdater();
             if (this.ProgressBarDirection == SplitProgressBar.Direction.Empty)
             {
                 // For Empty direction the count is inverted: with 5 parts and a delegate result of
                 // 2, the first 3 sprites show as full.
-                num = this.mProgressPartCount - num;
+                progressCount = this.mProgressPartCount - progressCount;
             }
-            if (num != this.mPreviousProgressCount)
+            if (progressCount != this.mPreviousProgressCount)
             {
                 for (int i = 0; i < this.mProgressPartCount; i++)
                 {
                     this.mSprite[i].FreeSprite();
                     // Counts above the part count fill every sprite, and counts of zero or below
                     // leave all of them empty.
-                    if (i >= num)
+                    if (i >= progressCount)
                     {
                         this.mSprite[i] = SpriteSet.InstanciateSprite(this.mEmptySpriteName);
                     }
@@ -68,7 +68,7 @@ public class SplitProgressBar : MonoBehaviour
                     this.mSprite[i].SetDrawLayer(2);
                     this.mSprite[i].hidden = !this.mIsVisible;
                 }
-                this.mPreviousProgressCount = num;
+                this.mPreviousProgressCount = progressCount;
             }
         }
     }

@@ -126,7 +126,7 @@ public class ThiefCharacter : Character
 			ExpensePayload expensePayload = sender.Payload as ExpensePayload;
 			// The payload is an income payload before the theft and an expense payload after it,
 			// so the gold is read from whichever one is present.
-			int num = incomePayload?.Gold ?? expensePayload.Gold;
+			int carriedGold = incomePayload?.Gold ?? expensePayload.Gold;
 			if (Input.GetMouseButtonUp(0))
 			{
 				thiefCharacter.mDragged = false;
@@ -162,9 +162,9 @@ public class ThiefCharacter : Character
 					// Each successful shake returns one fifth of the carried gold, so five shakes
 					// return the whole amount less integer rounding; with 23 gold each shake gives
 					// 4, returning 20 in total.
-					IncomePayload incomePayload2 = new IncomePayload(num / 5);
-					thiefCharacter.mAmountBack += incomePayload2.Gold;
-					incomePayload2.Apply();
+					IncomePayload goldBack = new IncomePayload(carriedGold / 5);
+					thiefCharacter.mAmountBack += goldBack.Gold;
+					goldBack.Apply();
 					thiefCharacter.mShakeCount++;
 				}
 				else if (sqrMagnitude >= 100f)
@@ -176,8 +176,8 @@ public class ThiefCharacter : Character
 			{
 				AudioManager.PlaySFX("06_money_gained");
 				ResourceAddedFeedback.CreateFeedback(thiefCharacter.CenterPosition, "gold_resource_icon", string.Empty);
-				IncomePayload incomePayload2 = new IncomePayload(num / 5);
-				incomePayload2.Apply();
+				IncomePayload goldBack = new IncomePayload(carriedGold / 5);
+				goldBack.Apply();
 			}
 		}
 	}
@@ -439,7 +439,7 @@ public class ThiefCharacter : Character
 		{
 			Payload.Destroy();
 			mSprite.hidden = false;
-			int num = ((ThiefBuildingInfo)mSource.GetBuildingInfo()).MaximumGoldStolen;
+			int maximumGoldStolen = ((ThiefBuildingInfo)mSource.GetBuildingInfo()).MaximumGoldStolen;
 			// The way home is a random building of the thief's own building type, and the first
 			// path point is replaced with the current position so the run starts from where the
 			// thief stands.
@@ -449,18 +449,18 @@ public class ThiefCharacter : Character
 			{
 				// A MaximumGoldStolen of zero means no cap, so everything available is taken;
 				// otherwise the theft is capped at that amount.
-				if (num != 0 && mDestination.GetTempleGoldTotal() > num)
+				if (maximumGoldStolen != 0 && mDestination.GetTempleGoldTotal() > maximumGoldStolen)
 				{
-					Payload = new TempleExpensePayload(mDestination, num);
+					Payload = new TempleExpensePayload(mDestination, maximumGoldStolen);
 				}
 				else
 				{
 					Payload = new TempleExpensePayload(mDestination, mDestination.GetTempleGoldTotal());
 				}
 			}
-			else if (num != 0 && ResourceManager.Instance().GetGold() > num)
+			else if (maximumGoldStolen != 0 && ResourceManager.Instance().GetGold() > maximumGoldStolen)
 			{
-				Payload = new ExpensePayload(num);
+				Payload = new ExpensePayload(maximumGoldStolen);
 			}
 			else
 			{
@@ -740,13 +740,13 @@ public class ThiefCharacter : Character
 		{
 			return true;
 		}
-		Vector2 vector = mPreviousReferencedPosition - mReferencedPosition;
-		Vector2 vector2 = CenterPosition - mReferencedPosition;
-		float f = Vector2.Dot(vector.normalized, vector2.normalized);
-		float num = Mathf.Acos(f);
+		Vector2 toPrevious = mPreviousReferencedPosition - mReferencedPosition;
+		Vector2 toCurrent = CenterPosition - mReferencedPosition;
+		float cosine = Vector2.Dot(toPrevious.normalized, toCurrent.normalized);
+		float angle = Mathf.Acos(cosine);
 		// The angle is converted from radians to degrees; a swing within 60 degrees of the vector
 		// pointing back toward the previous reference point counts as a reversal.
-		if (57.29578f * num < 60f)
+		if (Mathf.Rad2Deg * angle < 60f)
 		{
 			return true;
 		}

@@ -192,6 +192,7 @@ namespace UnityEngine
 	public struct Mathf
 	{
 		public const float PI = 3.14159274f;
+		public const float Rad2Deg = 57.29578f;
 
 		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
