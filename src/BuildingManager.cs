@@ -71,8 +71,6 @@ public class BuildingManager
         building.SetUniqueID(mIDCount);
         mIDCount++;
 
-        // Zeroes the counts before the full recount so existing buildings are not counted twice.
-        ResetBuildingCount();
         UpdateBuildingsCount();
     }
 
@@ -89,7 +87,6 @@ public class BuildingManager
             mIDCount = building.GetUniqueID() + 1;
         }
 
-        ResetBuildingCount();
         UpdateBuildingsCount();
     }
 
@@ -300,10 +297,7 @@ public class BuildingManager
     //////////////////////////////////
     public void Update()
     {
-        // Counts only ever increase, so they are zeroed first. Dirty buildings are removed before
-        // the recount so they are not included.
-        ResetBuildingCount();
-
+        // Dirty buildings are removed before the recount so they are not included.
         CleanDirtyBuildings();
 
         UpdateBuildingsCount();
@@ -312,6 +306,8 @@ public class BuildingManager
     //////////////////////////////////
     void UpdateBuildingsCount()
     {
+        // A full recount: the counts are zeroed first, so no building is counted twice.
+        ResetBuildingCount();
         foreach (Building building in mBuildings.Values)
         {
             Building.BuildingStateType stateType = building.GetCurrentState();
