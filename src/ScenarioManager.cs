@@ -767,8 +767,6 @@ public class ScenarioManager
             {
                 break;
             }
-
-            newEvent = true;
         }
     }
 
