@@ -260,27 +260,28 @@ public class Objective
     /// </summary>
     public int GetFirstRequiredValue()
     {
-        if (mRequiredGold != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
+        bool noBuildingType = GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id;
+        if (mRequiredGold != 0 && noBuildingType)
         {
             return mRequiredGold;
         }
         
-        if (mRequiredStone != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
+        if (mRequiredStone != 0 && noBuildingType)
         {
             return mRequiredStone;
         }
         
-        if (mRequiredJoy != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
+        if (mRequiredJoy != 0 && noBuildingType)
         {
             return mRequiredJoy;
         }
         
-        if (mRequiredBuilder != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
+        if (mRequiredBuilder != 0 && noBuildingType)
         {
             return mRequiredBuilder;
         }
         
-        if (mRequiredPriest != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
+        if (mRequiredPriest != 0 && noBuildingType)
         {
             return mRequiredPriest;
         }
@@ -348,7 +349,7 @@ public class Objective
             return mRequiredHouseLevel3_3;
         }
         
-        if (mRequiredSpecialBuilding != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
+        if (mRequiredSpecialBuilding != 0 && noBuildingType)
         {
             return mRequiredSpecialBuilding;
         }
@@ -368,7 +369,7 @@ public class Objective
             return mRequiredTemple;
         }
         
-        if (mRequiredPort != 0 && GetFirstRequiredBuildingType() == BuildingTypeID.Invalid_id)
+        if (mRequiredPort != 0 && noBuildingType)
         {
             return mRequiredPort;
         }
