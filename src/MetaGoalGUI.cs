@@ -262,7 +262,6 @@ public class MetaGoalGUI : MonoBehaviour
 							string.Empty,
 							string.Empty,
 							CreateTextLabelForButton(LocalizationManager.GetInstance().GetLocalizedText("CLICK_TO_CONTINUE_SHORT")));
-		continueButtonObject.AddComponent<MetaGoalBackButton>();
 		// After a completed level RayCasterManager casts no more, so the button casts for itself,
 		// as the end-of-level buttons do.
 		continueButton.DoesItsOwnRaycasting = true;
@@ -730,8 +729,7 @@ public class MetaGoalGUI : MonoBehaviour
 		public void EnterState(MetaGoalGUI eh)
 		{
 			eh.continueButton.SetEnabled(true);
-			// Plain visits use MetaGoalBackButton for navigation. CreateButton already added one,
-			// so this adds a second component to the same object.
+			// Plain visits use MetaGoalBackButton for navigation; after an unlock the state navigates.
 			eh.continueButton.gameObject.AddComponent<MetaGoalBackButton>();
 		}
 
