@@ -110,8 +110,8 @@ public class BuildingsInfoLoader : MonoBehaviour,IDisposable
 	/// </summary>
 	static void ParseConfig(List<Node> config_array)
 	{
-		// This table is never cleared between sections. A key that a later BUILDING section omits
-		// keeps the previous section's value rather than becoming 0.
+		// The table is cleared after each BUILDING section, so a key that a later section omits
+		// reads as missing (0, false or null) rather than keeping the previous section's value.
 		Hashtable begin_sections_values = new Hashtable();
 		foreach (Node node in config_array) 
 		{
@@ -406,6 +406,7 @@ public class BuildingsInfoLoader : MonoBehaviour,IDisposable
 				// BUILDINGTYPE. The exception ends parsing, and the entries already added stay in
 				// the table.
 				BuildingsInfo.Add((string) begin_sections_values["BUILDINGTYPE"], building);
+				begin_sections_values.Clear();
 			} else {
 				begin_sections_values[node.name] = node.value;
 			}

@@ -116,7 +116,7 @@ public class ParserTests : IDisposable
 
 	static string Section(BuildingTypeID id, string type, params string[] lines)
 	{
-		return "[BUILDING]\nBUILDINGTYPEID=" + (int)id + "\nBUILDINGTYPE=" + type + "\n" + string.Join("\n", lines) + "\n[END_BUILDING]\n";
+		return "[BUILDING]\nBUILDINGTYPEID=" + (int)id + "\nBUILDINGTYPE=" + type + "\nDESCRIPTION=" + type + "\n" + string.Join("\n", lines) + "\n[END_BUILDING]\n";
 	}
 
 	// An empty table makes the next BuildingsInfoLoader parse the shipped asset again.
@@ -174,14 +174,14 @@ public class ParserTests : IDisposable
 	{
 		Assert.Throws<NullReferenceException>(() => LoadBuildings("[BUILDING]\nBUILDINGTYPE=Hut\n[END_BUILDING]"));
 		Assert.Throws<ArgumentNullException>(() => LoadBuildings("[BUILDING]\nDESCRIPTION=A hut\n[END_BUILDING]"));
-		// A repeated name ends the parse, keeping what came before; a key a section omits keeps the
-		// previous section's value.
+		// A repeated name ends the parse, keeping what came before; a key a section omits reads as
+		// 0, not as the previous section's value.
 		Assert.Throws<ArgumentException>(() => LoadBuildings(
 			Section(BuildingTypeID.House_1_0, "Hut", "DESCRIPTION=A hut", "GOLDCOST=5") + Section(BuildingTypeID.House_1_1, "Hall") +
 			Section(BuildingTypeID.House_1_0, "Hut", "GOLDCOST=7") + Section(BuildingTypeID.Temple, "Tent")));
 		Assert.Equal(5, BuildingsInfoLoader.GetBuildingInfo("Hut").GoldCost);
 		BuildingInfo hall = BuildingsInfoLoader.GetBuildingInfo("Hall");
-		Assert.Equal((5, "A hut"), (hall.GoldCost, hall.Description));
+		Assert.Equal((0, "Hall"), (hall.GoldCost, hall.Description));
 		Assert.Null(BuildingsInfoLoader.GetBuildingInfo("Tent"));
 	}
 
