@@ -809,13 +809,10 @@ public partial class Building : MonoBehaviour
 
         /// <summary>
         /// Cancels the pending action and refunds its payload. This assumes Payload is set. Once
-        /// work has started, the refund still happens but the state is left alone.
+        /// work has started, nothing is cancelled or refunded.
         /// </summary>
         public void CancelAction()
         {            
-			Payload.Revert() ;
-			Payload = null ;
-              
             // If the state is not waiting yet, then the cancel action was in time!            
             if( CurrentState is StateCollecting || CurrentState is StateUpgrading || CurrentState is StateInConstruction || CurrentState is StateDemolishing || CurrentState is StateDemolishingRock || CurrentState is StatePayingNomad || CurrentState is StateRemovingCrocodile )
             {
@@ -823,6 +820,9 @@ public partial class Building : MonoBehaviour
                 return ;
             }
             
+			Payload.Revert() ;
+			Payload = null ;
+              
             
             RemoveIcon() ;
             
