@@ -226,15 +226,15 @@ public class CharacterManager
 	}
 	
 	/// <summary>
-	/// A request stays queued while no priest is free. It is dropped without dispatch if its
-	/// building no longer waits for a priest.
+	/// A request stays queued while fewer priests than it needs are free. It is dropped without
+	/// dispatch if its building no longer waits for a priest.
 	/// </summary>
 	public void DequeueCharacter(CharacterType type)
 	{
 		switch(type)
 		{
 			case CharacterType.CharacterType_Priest:
-				if(mPriestQueue.Count == 0 || ResourceManager.Instance().GetAvailablePriests() == 0)
+				if(mPriestQueue.Count == 0 || ResourceManager.Instance().GetAvailablePriests() < (mPriestQueue.Peek() as QueueInfo).numberToDispatch)
 					return;
 				QueueInfo info = mPriestQueue.Dequeue() as QueueInfo;
 				if(info == null)
@@ -260,8 +260,8 @@ public class CharacterManager
 	}
 	
 	/// <summary>
-	/// The headcount is reserved first; if that fails nobody moves and false is returned. Thieves
-	/// skip this check.
+	/// The headcount is reserved first; if that fails nobody moves and false is returned, as it is
+	/// when no character can be found. Thieves skip the headcount.
 	/// </summary>
 	bool DispatchCharacter(CharacterType type, Character.ActionType action, int numberToDispatch, int sourceBuildID, int destinationBuildingID, out Character newCharacter)
 	{
@@ -341,7 +341,15 @@ public class CharacterManager
                     ResourceManager.Instance().StartLevelTimer(true);
 				}
 				else
+				{
+					// Nobody to send: the slots of this member and the ones after it go back.
 					Debug.LogError("No character found for dispatch.");
+					if(type == CharacterType.CharacterType_Worker)
+						ResourceManager.Instance().FreeBuilders(numberToDispatch - i);
+					else if(type == CharacterType.CharacterType_Priest)
+						ResourceManager.Instance().FreePriests(numberToDispatch - i);
+					return false;
+				}
 				Building buildTmp = BuildingManager.Instance().GetBuildingByID(destinationBuildingID);
 				// The 1 here pairs with the -1 passed when eaters are cancelled.
 				buildTmp.SetDispatchedCharacter(newCharacter, 1);
