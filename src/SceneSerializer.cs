@@ -405,9 +405,10 @@ public class SceneSerializer : MonoBehaviour
                     // Check if it is in the saved data
                     if (data.Contains(info.Name))
                     {
-                        // The target type comes from the property's current value, so that value
-                        // must be non-null before the load.
-                        object o = TypeConverter.ConvertType(data[info.Name], info.GetValue(obj, null).GetType());
+                        // The target type comes from the current value, or from the declared
+                        // property type when the property is null at load time.
+                        object current = info.GetValue(obj, null);
+                        object o = TypeConverter.ConvertType(data[info.Name], current != null ? current.GetType() : info.PropertyType);
                         // get the field and set the return value to this object
                         info.SetValue(obj, o, null);
                     }
