@@ -40,9 +40,9 @@ public class InGameButtonBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Unregistering here pairs with the registration in Start; the two must stay matched.
+    /// Unregistering here pairs with the registration in Start, which runs once; the two must stay matched.
     /// </summary>
-    void OnDisable()
+    void OnDestroy()
     {
         ScenarioManager.UnregisterCommand(OnScenarioCommand);
     }
