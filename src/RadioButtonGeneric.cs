@@ -129,13 +129,12 @@ public class RadioButtonGeneric : MonoBehaviour
 
     bool InputIsOverButton()
     {
-        // Assumes the first camera is the GUI camera. Y is flipped to match the flipped y of the
-        // GUI space.
+        // Assumes the first camera is the GUI camera. The point stays in world space, as the
+        // button's position is.
         Camera cam = Camera.allCameras[0];
         
         Vector3 worldPt = cam.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, cam.nearClipPlane));
 
-		worldPt.y = -worldPt.y;
         // The hit box is the position plus or minus the local scale on each axis, so the scale
         // acts as the half-size.
         if( worldPt.x >= gameObject.transform.position.x-gameObject.transform.localScale.x &&
