@@ -82,7 +82,7 @@ class CSVParser
 
     public static Hashtable parseCSV(String path, String language)
     {
-        TextAsset Text = Resources.LoadAssetAtPath(path, typeof(TextAsset)) as TextAsset;
+        TextAsset Text = Resources.Load(path, typeof(TextAsset)) as TextAsset;
         return ParseCSVWithFile(Text, language);
     }
 }

@@ -68,8 +68,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static Object LoadAssetAtPath(string assetPath, Type type) { return null; }
-
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			AsyncOperation op = new AsyncOperation();
