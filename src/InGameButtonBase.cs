@@ -40,7 +40,8 @@ public class InGameButtonBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Unregistering here pairs with the registration in Start, which runs once; the two must stay matched.
+    /// Unregistering here pairs with the registration in Start, which runs once; the two must stay
+    /// matched.
     /// </summary>
     void OnDestroy()
     {
